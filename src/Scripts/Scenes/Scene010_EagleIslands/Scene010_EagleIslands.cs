@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class Scene010_eagleIslands : MonoBehaviour {
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class CheckZone : MonoBehaviour
+{
+    private GameObject player;
+
+    // Use this for initialization
+    void Start()
+    {
+        player = GameObject.FindGameObjectWithTag("Player");
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+
+    void OnTriggerEnter(Collider other)
+    {
+        if (other.tag == "PlayerHelper" || other.tag == "Player")
+        {
+            Debug.Log("Entering Check Zone");
+
+            SaveData.lastCheckZonePosition = player.transform.position;
+        }
+    }
+}
