@@ -1455,7 +1455,7 @@ bool IsFightMode(){
 		iANode = Utils.GetGuard(i.gameObject);
 		if(iANode){
 			ia.State sentryState = iANode.GetComponent<ia>().GetState();
-			if(sentryState != ia.State.None && sentryState != ia.State.Sleep && 
+			if(sentryState != ia.State.Normal && sentryState != ia.State.Sleep && 
 			   sentryState != ia.State.Float && sentryState != ia.State.Wait){
 				return true;
 			}
@@ -1631,7 +1631,7 @@ private void Aim(ItemName item){
 void Update()
 {
 
-	if(GameManager.GetGameState() != GameManager.GameState.InGame){
+	if(GameManager.GetGameState() != GameManager.GameState.Game){
 		return;
 	}
 
@@ -1698,12 +1698,12 @@ void FixedUpdate()
 		controlManager = ControlManager.Get();
 	}
 
-	if(GameManager.GetGameState()==GameManager.GameState.InGame && GameManager.GetInGameState()==GameManager.InGameState.Cutscene)
+	if(GameManager.GetGameState()==GameManager.GameState.Game && GameManager.GetInGameState()==GameManager.InGameState.Cutscene)
 	{
 		return;
 	} 
 	
-	if(GameManager.GetGameState()!=GameManager.GameState.InGame)
+	if(GameManager.GetGameState()!=GameManager.GameState.Game)
 	{
 		Move(0.0f,0.0f,0.0f,0.0f,false);
 		mainCamera.GetComponent<MouseCameraControl>().UpdateCamera();
@@ -1798,7 +1798,7 @@ void OnTriggerEnter(Collider other){
 private void OnTriggerStay(Collider other){
 	if(state != State.Run) {
 		SaveData.inventory.action = Action.None;
-	} else if(other.tag == "SavePoint" && GameManager.GetGameState()==GameManager.GameState.InGame){
+	} else if(other.tag == "SavePoint" && GameManager.GetGameState()==GameManager.GameState.Game){
 		SaveData.inventory.action = Action.Save;
 	}
 

@@ -27,7 +27,7 @@ public class Reno : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-        if (GameManager.GetInGameState() != inGameState.KAMUL) return;
+        if (GameManager.GetInGameState() != GameManager.InGameState.Play) return;
 
         if (player == null) Init();
         if (player == null) return;

@@ -1,8 +1,4 @@
 using UnityEngine;
-using SimpleJSON;
-using SystemBradero;
-using SystemBradero.Component;
-using SystemBradero.Entity;
 
 public class AtomicInfo {
 	public bool enable;

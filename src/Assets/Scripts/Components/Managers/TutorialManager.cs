@@ -80,7 +80,7 @@ public class TutorialManager : MonoBehaviour
 
     void TutorialSee()
     {
-        if (GameManager.GetInGameState() == InGameState.Play)
+        if (GameManager.GetInGameState() == GameManager.InGameState.Play)
         {
             playerControl.enableMove = false;
             playerControl.enableJump = false;
@@ -106,7 +106,7 @@ public class TutorialManager : MonoBehaviour
 
     void TutorialRunStraight()
     {
-        if (GameManager.GetInGameState() == InGameState.Play)
+        if (GameManager.GetInGameState() == GameManager.InGameState.Play)
         {
             playerControl.enableHorizontalMove = false;
             playerControl.enableJump = false;
@@ -124,7 +124,7 @@ public class TutorialManager : MonoBehaviour
 
     void TutorialRunAndSee()
     {
-        if (GameManager.GetInGameState() == InGameState.Play)
+        if (GameManager.GetInGameState() == GameManager.InGameState.Play)
         {
             playerControl.enableJump = false;
             playerControl.enableAct = false;
@@ -148,7 +148,7 @@ public class TutorialManager : MonoBehaviour
 
     void TutorialJump()
     {
-        if (GameManager.GetInGameState() == InGameState.Play)
+        if (GameManager.GetInGameState() == GameManager.InGameState.Play)
         {
             playerControl.enableAct = false;
 
@@ -164,7 +164,7 @@ public class TutorialManager : MonoBehaviour
 
     void TutorialClimb()
     {
-        if (GameManager.GetInGameState() == InGameState.Play)
+        if (GameManager.GetInGameState() == GameManager.InGameState.Play)
         {
             playerControl.enableAct = false;
 
