@@ -77,7 +77,7 @@ static class Program
                 Flush();
                 Console.WriteLine("[" + Application.loadedLevelName + ", " + GameManager.GetGameState() + "/"
                     + GameManager.GetInGameState() + ", time " + Time.time.ToString("F2", CultureInfo.InvariantCulture) + "]");
-                foreach (string drawn in Host.drawn.Distinct())
+                foreach (string drawn in Host.drawn.Select(d => d.ToString()).Distinct())
                 {
                     Console.WriteLine("  " + drawn);
                 }

@@ -38,12 +38,20 @@ namespace UnityEngine
         }
     }
 
+    // one thing OnGUI drew, for the host
+    public sealed class Drawn
+    {
+        public string kind, text;
+        public Rect rect;
+        public override string ToString() { return kind + ": " + text; }
+    }
+
     public static class GUI
     {
         static GUISkin current;
         static readonly GUISkin defaultSkin = new GUISkin();
-        internal static List<string> drawn = new List<string>();
-        static List<string> drawing = new List<string>();
+        internal static List<Drawn> drawn = new List<Drawn>();
+        static List<Drawn> drawing = new List<Drawn>();
         internal static string click;
         static string clicking;
         internal static bool clicked;
@@ -60,13 +68,13 @@ namespace UnityEngine
         internal static void Reset()
         {
             current = null;
-            drawn = new List<string>();
+            drawn = new List<Drawn>();
             click = null;
         }
 
         internal static void BeginFrame()
         {
-            drawing = new List<string>();
+            drawing = new List<Drawn>();
             clicking = click;
             click = null;
             clicked = false;
@@ -91,27 +99,29 @@ namespace UnityEngine
 
         static string NameOf(Texture t) { return t ? t.name : string.Empty; }
 
-        public static void Label(Rect r, string text) { drawing.Add("Label: " + text); }
+        static void Draw(string kind, Rect r, string text) { drawing.Add(new Drawn { kind = kind, text = text, rect = r }); }
+
+        public static void Label(Rect r, string text) { Draw("Label", r, text); }
         public static void Label(Rect r, string text, GUIStyle style) { Label(r, text); }
-        public static void Box(Rect r, string text) { drawing.Add("Box: " + text); }
-        public static void DrawTexture(Rect r, Texture image) { drawing.Add("Texture: " + NameOf(image)); }
+        public static void Box(Rect r, string text) { Draw("Box", r, text); }
+        public static void DrawTexture(Rect r, Texture image) { Draw("Texture", r, NameOf(image)); }
         public static void DrawTexture(Rect r, Texture image, ScaleMode mode) { DrawTexture(r, image); }
 
         public static bool Button(Rect r, string text)
         {
-            drawing.Add("Button: " + text);
+            Draw("Button", r, text);
             return Clicked(text);
         }
 
         public static bool Button(Rect r, Texture image)
         {
-            drawing.Add("Button: " + NameOf(image));
+            Draw("Button", r, NameOf(image));
             return Clicked(NameOf(image));
         }
 
         public static bool Toggle(Rect r, bool value, string text)
         {
-            drawing.Add("Toggle: " + text + (value ? " [x]" : " [ ]"));
+            Draw("Toggle", r, text + (value ? " [x]" : " [ ]"));
             return Clicked(text) ? !value : value;
         }
     }

@@ -90,7 +90,18 @@ namespace UnityEngine
         {
             get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        public void SetActive(bool value) { active = value; }
+        // an object that becomes active wakes the behaviours that were asleep
+        public void SetActive(bool value)
+        {
+            active = value;
+            if (value && inScene && activeInHierarchy)
+            {
+                foreach (Behaviour b in GetComponentsInChildren<Behaviour>())
+                {
+                    Scene.Awake(b);
+                }
+            }
+        }
 
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }

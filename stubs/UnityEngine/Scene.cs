@@ -12,6 +12,7 @@ namespace UnityEngine
     internal static class Scene
     {
         internal static List<GameObject> objects = new List<GameObject>();
+        static HashSet<Behaviour> awakeDone = new HashSet<Behaviour>(ReferenceEqualityComparer.Instance);
         static HashSet<Behaviour> startDone = new HashSet<Behaviour>(ReferenceEqualityComparer.Instance);
         static List<Coroutine> coroutines = new List<Coroutine>();
         static List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
@@ -30,6 +31,7 @@ namespace UnityEngine
             }
             objects.Clear();
             startDone.Clear();
+            awakeDone.Clear();
             coroutines.Clear();
             destroys.Clear();
             pendingLevel = null;
@@ -125,7 +127,7 @@ namespace UnityEngine
         internal static void Awake(Component c)
         {
             Behaviour b = c as Behaviour;
-            if (b != null && c.gameObject.activeInHierarchy)
+            if (b != null && c.gameObject.activeInHierarchy && awakeDone.Add(b))
             {
                 Send(b, "Awake");
             }
