@@ -53,10 +53,10 @@ public abstract class GameTest
     }
 
     // a level with ground and a spawn point, entered as from the main menu: returns the hero
-    protected static GameObject EnterLevel(string level)
+    protected static GameObject EnterLevel(string level, string ground = "ground: BoxCollider(center=0,-0.5,0; size=100,1,100)")
     {
         Host.AddToLevel(level, () => Host.Place(level + "\n  spawn tag=PlayerSpawn: Transform(position=0,0,0)"));
-        Host.AddToLevel(level, () => Host.Place("ground: BoxCollider(center=0,-0.5,0; size=100,1,100)"));
+        Host.AddToLevel(level, () => Host.Place(ground));
         MasterManager.Get();
         Application.LoadLevel(level);
         Host.Run(0.1f);
