@@ -1,0 +1,117 @@
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests : GameTest
+{
+    GameObject hero;
+    GameObject master;
+
+    TutorialManager Tutorial(string kind, Vector3 masterPosition)
+    {
+        hero = EnterLevel("thiefGuildTutorial000");
+        master = Host.Place("master tag=Instructor: BoxCollider(center=0,1,0; size=1,2,1) Transform(position="
+            + masterPosition.x + "," + masterPosition.y + "," + masterPosition.z + ")");
+        GameObject go = Host.Place("tutorial tag=TutorialManager: DialogPlayer(dialogFile=Texts/Dialogs/tutorial; "
+            + "localizationFile=Texts/Dialogs/tutorialLocalization) TutorialManager(tutorialState=" + kind + ")");
+        Host.Step();
+        return go.GetComponent<TutorialManager>();
+    }
+
+    static void Fire1()
+    {
+        Host.Press("Fire1");
+        Host.Step();
+        Host.Release("Fire1");
+        Host.Step();
+    }
+
+    static bool Says(string line)
+    {
+        return Host.drawn.Exists(d => d.ToString() == "Label: " + line);
+    }
+
+    [Fact]
+    public void SeeHoldsTheHeroMovesTheMasterAndSaysWellDoneOnceHeIsSeen()
+    {
+        Tutorial("See", new Vector3(0, 0, 10));
+        Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
+        Fire1();
+        Fire1();
+        Fire1();
+        AssertNear(new Vector3(-15, 10, 22.5f), master.transform.position);
+        Assert.NotNull(GameObject.Find("zenSmoke(Clone)"));
+        Host.Place("rock: BoxCollider(center=-15,9.5,22.5; size=2,1,2)");
+
+        Host.Axis("Vertical", 1);
+        Host.Run(1);
+        MainCharacterControl control = hero.GetComponent<MainCharacterControl>();
+        Assert.False(control.enableMove || control.enableJump || control.enableAct);
+        AssertNear(Vector3.zero, hero.transform.position);
+        Assert.Contains(Host.drawn, d => d.text == "Move the mouse to look at the master");
+
+        Host.Run(2.5f);
+        Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
+        Assert.True(Says("Well done!"));
+    }
+
+    [Fact]
+    public void RunningOrClimbingToTheMasterIsWellDone()
+    {
+        foreach (string kind in new[] { "RunStraight", "Jump", "Climb" })
+        {
+            Host.Reset();
+            TutorialManager tutorial = Tutorial(kind, new Vector3(0, 0, 3));
+            Fire1();
+            Fire1();
+            Fire1();
+            SaveData.hero.climbForce = 1;
+            Host.Axis("Vertical", 1);
+            Host.Run(1);
+            Host.Axis("Vertical", 0);
+
+            MainCharacterControl control = hero.GetComponent<MainCharacterControl>();
+            Assert.False(control.enableAct);
+            Assert.Equal(kind != "RunStraight", control.enableHorizontalMove);
+            Assert.True(Says("Well done!"), kind);
+        }
+        Assert.Contains(Host.drawn, d => d.text == "You are tired: climb down to get your strength back");
+    }
+
+    [Fact]
+    public void RunAndSeeFailsWhenTheMasterIsLostFromSight()
+    {
+        Tutorial("RunAndSee", new Vector3(0, 0, 10));
+        Fire1();
+        Fire1();
+        Fire1();
+        Host.Step();
+        Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
+
+        master.transform.position = new Vector3(0, 0, -10);
+        Host.Step();
+        Assert.True(Says("You lost sight of me. Try again."));
+    }
+}
+
+public class RenoTests : GameTest
+{
+    [Fact]
+    public void RenoSpeaksOncePerGameAndRewardsTheGriffonEgg()
+    {
+        GameObject hero = EnterLevel("thiefGuild");
+        string reno = "reno: DialogPlayer(dialogFile=Texts/Dialogs/reno; localizationFile=Texts/Dialogs/renoLocalization) Reno Transform(position=0,0,10)";
+        Host.Place(reno);
+        Host.Step();
+        Assert.True(Host.drawn.Exists(d => d.text == "Hi, I'm Reno."));
+        GameManager.SetPlayInGameState();
+
+        Host.Place(reno);
+        Host.Run(0.1f);
+        Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
+
+        SaveData.story.Add("griffonEgg", string.Empty);
+        hero.GetComponent<MainCharacterControl>().SetPosition(new Vector3(0, 0, 8));
+        Host.Run(0.1f);
+        Assert.True(Host.drawn.Exists(d => d.text == "A griffon egg! Here is your reward."));
+    }
+}
