@@ -194,9 +194,21 @@ namespace UnityEngine
         }
     }
 
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+
     public sealed class Animation : Behaviour, IEnumerable
     {
         List<AnimationState> list = new List<AnimationState>();
+        public bool playAutomatically = true;
+        public WrapMode wrapMode = WrapMode.Once;
+
+        void Start()
+        {
+            if (playAutomatically)
+            {
+                Play();
+            }
+        }
 
         // the states of the prefab or the placed object: "name:length,name:length"
         public string states
@@ -285,7 +297,11 @@ namespace UnityEngine
                 foreach (AnimationState s in a.list.Where(s => s.enabled))
                 {
                     s.time += Time.deltaTime * s.speed;
-                    if (s.time >= s.length || s.time < 0)
+                    if (a.wrapMode == WrapMode.Loop && s.length > 0)
+                    {
+                        s.time = (s.time % s.length + s.length) % s.length;
+                    }
+                    else if (s.time >= s.length || s.time < 0)
                     {
                         s.enabled = false;
                         s.time = 0;
@@ -296,8 +312,11 @@ namespace UnityEngine
 
         internal override void CopyFrom(Component source, Func<object, object> map)
         {
-            list = ((Animation)source).list.Select(s => new AnimationState { name = s.name, length = s.length, speed = s.speed, clip = s.clip }).ToList();
-            enabled = ((Animation)source).enabled;
+            Animation a = (Animation)source;
+            list = a.list.Select(s => new AnimationState { name = s.name, length = s.length, speed = s.speed, clip = s.clip }).ToList();
+            enabled = a.enabled;
+            playAutomatically = a.playAutomatically;
+            wrapMode = a.wrapMode;
         }
     }
 

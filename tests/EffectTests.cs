@@ -1,0 +1,101 @@
+using UnityEngine;
+using Xunit;
+
+public class EffectTests : GameTest
+{
+    [Fact]
+    public void CloudsCircleTheCameraAndThePlaneFollowsIt()
+    {
+        Host.Place("camera tag=MainCamera: Camera Transform(position=100,5,-40)");
+        Host.Place("cloudTemplate active=false: CloudControl\n  puff: MeshRenderer");
+        GameObject sky = Host.Place("sky: CloudGenerator(cloud=cloudTemplate; nbClouds=5) Transform(position=0,800,0)");
+        GameObject sea = Host.Place("sea: PlaneFollow Transform(position=0,-1,0)");
+        Host.Run(0.5f);
+
+        Assert.Equal(5, sky.transform.childCount);
+        foreach (Transform cloud in sky.transform)
+        {
+            cloud.gameObject.SetActive(true);
+        }
+        Host.Step();
+        foreach (Transform cloud in sky.transform)
+        {
+            Vector3 flat = cloud.position - new Vector3(100, 800, -40);
+            Assert.InRange(flat.magnitude, 4299, 4401);
+            Assert.StartsWith("clouds", cloud.GetComponentInChildren<MeshRenderer>().sharedMaterial.name);
+        }
+        AssertNear(new Vector3(100, -1, -40), sea.transform.position);
+    }
+
+    [Fact]
+    public void RipplesFadeAndGrowSplashesRiseAndImpactsGrowThenGo()
+    {
+        GameObject ripple = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Effects/waterRipples"));
+        GameObject splash = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Effects/waterSplash"));
+        GameObject impact = Host.Place("impact: Impact(lifeTime=0.5)");
+        Host.Run(0.4f);
+        Assert.True(splash.transform.localScale.y > 0.5f);
+        Host.Run(0.6f);
+
+        Assert.Equal(0.5f, ripple.transform.Find("waterRipples").renderer.material.color.a, 1);
+        Assert.InRange(ripple.transform.localScale.x, 1.4f, 1.6f);
+        Assert.False(impact);
+        Host.Run(2.5f);
+        Assert.False(ripple);
+        Assert.False(splash);
+    }
+
+    [Fact]
+    public void SmallScriptsMoveTurnAnimateAndKill()
+    {
+        Host.Place("target: Transform(position=0,0,10)");
+        GameObject engine = Host.Place("engine: MagnetiteEngine(speed=0.25)\n  magnetiteEngineHalo:");
+        GameObject tracker = Host.Place("tracker: TrackTransform(target=target)");
+        GameObject spinner = Host.Place("spinner: SimpleRotate(speed=90)");
+        GameObject offset = Host.Place("offset: AnimationOffset Transform(position=0,0,5)\n  mesh: Animation(states=idle:10)");
+        GameObject tuft = Host.Place("tuft: GrassTuftControl\n  mesh: Animation(states=grassTuft_001_wind_1_250:10)");
+        Host.Place("curlTemplate: Transform(position=0,-100,0)\n  mesh: Animation(playAutomatically=false; states=windCurl1:1,windCurl2:1,windCurl3:1)");
+        Host.Place("curls: WindCurlGenerator(windCurl=curlTemplate; period=0.02) Transform(localScale=4,1,4)");
+        GameObject sound = Host.Place("sound: AudioSource SoundVariation(pitchVariation=0.5) DelayedKill(delay=0.5)");
+        Host.Step();
+        float ry = spinner.transform.eulerAngles.y;
+        Host.Step();
+        Animation curl = GameObject.Find("curlTemplate(Clone)").GetComponentInChildren<Animation>();
+        Assert.True(curl.IsPlaying("windCurl1") || curl.IsPlaying("windCurl2") || curl.IsPlaying("windCurl3"));
+        Assert.True(sound.audio.isPlaying);
+        Assert.NotEqual(1, sound.audio.pitch);
+        Host.Run(1);
+
+        Assert.InRange(engine.transform.Find("magnetiteEngineHalo").eulerAngles.y, 266, 271);
+        Assert.True(tracker.transform.position.x > 1);
+        Assert.True(Vector3.Dot(tracker.transform.forward, (new Vector3(0, 0, 10) - tracker.transform.position).normalized) > 0.99f);
+        Assert.InRange((spinner.transform.eulerAngles.y - ry + 360) % 360, 89, 94);
+        Assert.InRange(offset.GetComponentInChildren<Animation>()["idle"].time, 0, 0.021f);
+        Assert.Equal(0.5f, tuft.GetComponentInChildren<Animation>()["grassTuft_001_wind_1_250"].speed);
+        Assert.InRange(tuft.transform.localScale.x, 0.5f, 1.5f);
+        Assert.False(sound);
+
+        Host.Run(5);
+        Assert.True(offset.GetComponentInChildren<Animation>()["idle"].time > 0.5f);
+    }
+
+    [Fact]
+    public void TheImageEffectTheMaterialChangeTheFeetAndTheFallingBox()
+    {
+        GameObject camera = Host.Place("camera tag=MainCamera: Camera ColorEffect(colorPower=0.7; noisePower=0.2; color=1,0,0)");
+        GameObject board = Host.Place("board: MeshRenderer changeMaterial");
+        GameObject walker = Host.Place("walker: Animator IKCorrect Transform(position=0,2,0)");
+        GameObject box = Host.Place("box: CharacterController debug Transform(position=0,5,0)");
+        Host.Place("floor: BoxCollider(center=0,-0.5,0; size=10,1,10)");
+        Host.Run(2);
+
+        Material effect = (Material)typeof(ImageEffectBase).GetProperty("material", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(camera.GetComponent<ColorEffect>());
+        Assert.Equal(0.7f, effect.GetFloat("_ColorPower"));
+        Assert.Equal(1, effect.GetColor("_Color").r);
+        Assert.Equal("planches", board.renderer.material.GetTexture("_mainTex").name);
+        Assert.True(walker.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.LeftFoot).y < 1.5f);
+        Assert.Equal(1, box.transform.position.y, 3);
+        Assert.True(box.GetComponent<CharacterController>().isGrounded);
+        Assert.Contains("Box Bounce 0 Average", log);
+    }
+}
