@@ -73,7 +73,7 @@ public class FaunaTests : GameTest
         Host.Run(0.5f);
         Animation anim = eagle.GetComponentInChildren<Animation>();
         Assert.True(anim.IsPlaying("eagle_002_unfoldWings_1_60"));
-        Assert.True(Vector3.Dot(eagle.transform.forward, Vector3.back) > 0.9f);
+        Assert.True(Vector3.Dot(eagle.transform.forward, new Vector3(0, 0, -1)) > 0.9f);
 
         hero.GetComponent<MainCharacterControl>().SetPosition(new Vector3(0, 0, 3.5f));
         Host.Step();

@@ -63,8 +63,7 @@ public class WorldTests : GameTest
 
         Transform generated = GameObject.Find("levelGenerated").transform;
         Assert.Equal(1, generated.childCount);
-        Transform piece = generated.GetChild(0);
-        Assert.Equal("bloc(Clone)0", piece.name);
+        Transform piece = generated.Find("bloc(Clone)0");
         AssertNear(new Vector3(3, 0, 4), piece.position);
         Assert.Equal(1, piece.childCount);
         Transform collider = GameObject.Find("levelColliders").transform.Find("wallCollider_01");

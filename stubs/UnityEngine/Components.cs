@@ -65,7 +65,6 @@ namespace UnityEngine
     public sealed class Light : Behaviour
     {
         public float intensity = 1;
-        public Color color = Color.white;
     }
 
     public class Renderer : Component
@@ -183,7 +182,6 @@ namespace UnityEngine
         public float length;
         public float speed = 1;
         public float time;
-        public float weight;
         public bool enabled;
         public AnimationClip clip;
 
@@ -267,7 +265,6 @@ namespace UnityEngine
                     state.time = 0;
                 }
                 state.enabled = true;
-                state.weight = 1;
             }
         }
 
@@ -350,7 +347,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { parameters[name] = value; }
 
         public void SetLayerWeight(int layer, float weight) { layerWeights[layer] = weight; }
-        public float GetLayerWeight(int layer) { return layerWeights[layer]; }
 
         public Vector3 GetIKPosition(AvatarIKGoal goal) { Vector3 v; return ikPositions.TryGetValue(goal, out v) ? v : transform.position; }
         public void SetIKPosition(AvatarIKGoal goal, Vector3 position) { ikPositions[goal] = position; }

@@ -63,12 +63,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class SphereCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-    }
-
     public sealed class MeshCollider : Collider { }
 
     public sealed class CharacterController : Collider

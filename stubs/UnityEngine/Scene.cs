@@ -154,7 +154,6 @@ namespace UnityEngine
         {
             Time.deltaTime = 0.02f * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.frameCount++;
             Input.BeginFrame();
             if (Time.timeScale > 0)
             {
