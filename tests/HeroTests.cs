@@ -84,6 +84,38 @@ public class HeroTests : GameTest
     }
 
     [Fact]
+    public void ClimbingEndsWithAJumpOffOrWhenTheForceRunsOut()
+    {
+        Enter("wall tag=Climbable: BoxCollider(center=0,5,6; size=10,10,6)");
+        Host.Axis("Vertical", 1);
+        Host.Run(0.5f);
+        Host.Press("Jump");
+        Host.Step();
+        Host.Release("Jump");
+        Host.Run(0.4f);
+        Host.Axis("Vertical", 0);
+        Assert.Equal(MainCharacterControl.State.Climb, control.GetState());
+
+        Host.Press("Jump");
+        Host.Run(0.1f);
+        Host.Release("Jump");
+        Assert.Equal(MainCharacterControl.State.Jump, control.GetState());
+
+        Host.Run(2);
+        Host.Axis("Vertical", 1);
+        Host.Press("Jump");
+        Host.Step();
+        Host.Release("Jump");
+        Host.Run(0.4f);
+        Host.Axis("Vertical", 0);
+        Assert.Equal(MainCharacterControl.State.Climb, control.GetState());
+        SaveData.hero.climbForce = 0.1f;
+        Host.Run(0.5f);
+        Assert.Equal(0, SaveData.hero.climbForce);
+        Assert.Equal(MainCharacterControl.State.Eject, control.GetState());
+    }
+
+    [Fact]
     public void HeroSwimsInWaterAndIsEjected()
     {
         Enter("ground: BoxCollider(center=0,-0.5,-48; size=100,1,100)", "poolFloor: BoxCollider(center=0,-3.5,10; size=20,1,16)",
