@@ -59,18 +59,24 @@ public class HeroTests : GameTest
         Assert.InRange(hero.transform.position.y, -0.01f, 0.01f);
     }
 
+    // runs at the wall ahead, holding up, and jumps onto it
+    static void JumpOntoTheWall(float runUp)
+    {
+        Host.Axis("Vertical", 1);
+        Host.Run(runUp);
+        Host.Press("Jump");
+        Host.Step();
+        Host.Release("Jump");
+        Host.Run(0.4f);
+    }
+
     [Fact]
     public void HeroClimbsAClimbableWallGetsUpOnTopAndForceDrainsThenRefills()
     {
         Enter("wall tag=Climbable: BoxCollider(center=0,1.5,6; size=10,3,6)");
         SaveData.hero.climbForce = 50;
 
-        Host.Axis("Vertical", 1);
-        Host.Run(0.5f);
-        Host.Press("Jump");
-        Host.Step();
-        Host.Release("Jump");
-        Host.Run(0.4f);
+        JumpOntoTheWall(0.5f);
         Assert.Equal(MainCharacterControl.State.Climb, control.GetState());
         Host.Run(1);
         Assert.True(SaveData.hero.climbForce < 50);
@@ -87,12 +93,7 @@ public class HeroTests : GameTest
     public void ClimbingEndsWithAJumpOffOrWhenTheForceRunsOut()
     {
         Enter("wall tag=Climbable: BoxCollider(center=0,5,6; size=10,10,6)");
-        Host.Axis("Vertical", 1);
-        Host.Run(0.5f);
-        Host.Press("Jump");
-        Host.Step();
-        Host.Release("Jump");
-        Host.Run(0.4f);
+        JumpOntoTheWall(0.5f);
         Host.Axis("Vertical", 0);
         Assert.Equal(MainCharacterControl.State.Climb, control.GetState());
 
@@ -102,11 +103,7 @@ public class HeroTests : GameTest
         Assert.Equal(MainCharacterControl.State.Jump, control.GetState());
 
         Host.Run(2);
-        Host.Axis("Vertical", 1);
-        Host.Press("Jump");
-        Host.Step();
-        Host.Release("Jump");
-        Host.Run(0.4f);
+        JumpOntoTheWall(0);
         Host.Axis("Vertical", 0);
         Assert.Equal(MainCharacterControl.State.Climb, control.GetState());
         SaveData.hero.climbForce = 0.1f;
