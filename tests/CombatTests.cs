@@ -121,9 +121,10 @@ public class CombatTests : GameTest
 public class ProjectileTests : GameTest
 {
     [Fact]
-    public void AStoneLandingSendsNearbyGuardsToSearchThere()
+    public void AStoneLandingSendsANearbyStandingGuardToSearchThere()
     {
         Host.AddToLevel("fightDemo", () => Host.Place("wall: BoxCollider(center=0,2,12; size=20,4,1)"));
+        Host.AddToLevel("fightDemo", () => Host.Place("screen: BoxCollider(center=6,2,8; size=8,4,1)"));
         EnterLevel("fightDemo");
         GameObject guard = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Characters/Pirate/pirateRoot"), new Vector3(6, 0, 10), Quaternion.identity);
         Host.Step();
@@ -135,6 +136,9 @@ public class ProjectileTests : GameTest
 
         Assert.Equal(ia.State.Wonder, guard.GetComponent<ia>().GetState());
         Assert.Contains("heard by pirateRoot(Clone)", log);
+        Vector3 stone = GameObject.Find("slingStoneRoot(Clone)").transform.position;
+        Assert.True(Vector3.Distance(guard.transform.position, stone) < Vector3.Distance(new Vector3(6, 0, 10), stone) - 1.5f);
+
     }
 
     [Fact]

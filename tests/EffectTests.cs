@@ -58,12 +58,12 @@ public class EffectTests : GameTest
         Host.Place("curls: WindCurlGenerator(windCurl=curlTemplate; period=0.02) Transform(localScale=4,1,4)");
         GameObject sound = Host.Place("sound: AudioSource SoundVariation(pitchVariation=0.5) DelayedKill(delay=0.5)");
         Host.Step();
+        Assert.True(sound.audio.isPlaying);
+        Assert.NotEqual(1, sound.audio.pitch);
         float ry = spinner.transform.eulerAngles.y;
         Host.Step();
         Animation curl = GameObject.Find("curlTemplate(Clone)").GetComponentInChildren<Animation>();
         Assert.True(curl.IsPlaying("windCurl1") || curl.IsPlaying("windCurl2") || curl.IsPlaying("windCurl3"));
-        Assert.True(sound.audio.isPlaying);
-        Assert.NotEqual(1, sound.audio.pitch);
         Host.Run(1);
 
         Assert.InRange(engine.transform.Find("magnetiteEngineHalo").eulerAngles.y, 266, 271);
@@ -93,7 +93,10 @@ public class EffectTests : GameTest
         Assert.Equal(0.7f, effect.GetFloat("_ColorPower"));
         Assert.Equal(1, effect.GetColor("_Color").r);
         Assert.Equal("planches", board.renderer.material.GetTexture("_mainTex").name);
-        Assert.True(walker.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.LeftFoot).y < 1.5f);
+        float foot = walker.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.LeftFoot).y;
+        Host.Run(0.04f);
+        Assert.Equal(1, foot, 3);
+        Assert.Equal(foot, walker.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.LeftFoot).y);
         Assert.Equal(1, box.transform.position.y, 3);
         Assert.True(box.GetComponent<CharacterController>().isGrounded);
         Assert.Contains("Box Bounce 0 Average", log);

@@ -13,16 +13,23 @@ public class FaunaTests : GameTest
         GameObject butterfly = Host.Place("butterfly: ButterflyControl Transform(position=60,2,0)\n  mesh: Animation(states=butterfly_001_fly_1_40:1)");
         Host.Step();
 
+        int squeaks = 0;
         for (int i = 0; i < 60; i++)
         {
             Vector3 before = eagle.transform.position;
-            Host.Run(1);
+            for (int frame = 0; frame < 50; frame++)
+            {
+                bool wasPlaying = eagle.audio.isPlaying;
+                Host.Step();
+                squeaks += eagle.audio.isPlaying && !wasPlaying ? 1 : 0;
+            }
             Assert.True(Vector3.Distance(before, eagle.transform.position) > 4);
             Assert.InRange(Vector3.Distance(eagle.transform.position, new Vector3(0, 10, 0)), 0, 60);
             Assert.InRange(Vector3.Distance(gull.transform.position, new Vector3(30, 10, 0)), 0, 50);
             Assert.InRange(Vector3.Distance(butterfly.transform.position, new Vector3(60, 2, 0)), 0, 6);
             Assert.True(eagle.GetComponentInChildren<Animation>().isPlaying);
         }
+        Assert.True(squeaks > 1);
         Assert.NotNull(GameObject.Find("eagleTarget"));
         Assert.Equal(Utils.GetDynamicTransform(), GameObject.Find("gullTarget").transform.parent);
     }
@@ -51,16 +58,18 @@ public class FaunaTests : GameTest
         Host.Step();
         Host.Release("Fire1");
         float top = koi.transform.position.y;
+        bool splashSound = false;
         for (int i = 0; i < 75; i++)
         {
             Host.Step();
             top = Mathf.Max(top, koi.transform.position.y);
+            splashSound |= koi.audio.isPlaying;
         }
         Assert.True(top > 0);
         Assert.Equal(0, skin.bounds.max.y, 3);
         Assert.Equal(2, Utils.GetDynamicTransform().GetComponentsInChildren<RippleControl>().Length);
         Assert.Single(Utils.GetDynamicTransform().GetComponentsInChildren<SplashControl>());
-        Assert.True(koi.audio.isPlaying);
+        Assert.True(splashSound);
     }
 
     [Fact]

@@ -140,3 +140,38 @@ public class HeroTests : GameTest
         Assert.Equal(MenuManager.MenuState.Save, MenuManager.Get().GetState());
     }
 }
+
+public class SlopeTests : GameTest
+{
+    [Fact]
+    public void HeroSlidesDownASteepSlopeAndRunsUpAGentleOne()
+    {
+        Host.AddToLevel("fightDemo", () => Host.Place("steep: BoxCollider(center=0,-0.5,10; size=10,1,20) Transform(position=0,0,5; rotation=-65,0,0)"));
+        Host.AddToLevel("fightDemo", () => Host.Place("gentle: BoxCollider(center=0,-0.5,10; size=10,1,20) Transform(position=20,0,5; rotation=-20,0,0)"));
+        GameObject hero = EnterLevel("fightDemo");
+        MainCharacterControl control = hero.GetComponent<MainCharacterControl>();
+
+        Host.Axis("Vertical", 1);
+        for (int i = 0; i < 200 && control.GetState() != MainCharacterControl.State.Slide; i++)
+        {
+            Host.Step();
+        }
+        Host.Axis("Vertical", 0);
+        Assert.Contains("Set Slide", log);
+        float top = hero.transform.position.y;
+        Host.Step();
+        Assert.True(hero.transform.position.y < top);
+        Host.Run(1);
+        Assert.Equal(MainCharacterControl.State.Run, control.GetState());
+        Assert.InRange(hero.transform.position.y, -0.01f, 0.01f);
+        Assert.True(hero.transform.position.z < 5);
+
+        log.Clear();
+        control.SetPosition(new Vector3(20, 0, 0));
+        Host.Axis("Vertical", 1);
+        Host.Run(3);
+        Assert.True(hero.transform.position.y > 1.5f);
+        Assert.Equal(MainCharacterControl.State.Run, control.GetState());
+        Assert.DoesNotContain("Set Slide", log);
+    }
+}

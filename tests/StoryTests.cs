@@ -25,6 +25,8 @@ public class StoryTests : GameTest
     [Fact]
     public void ThiefGuildLoadsTheFirstTutorialNotYetDone()
     {
+        Host.AddToLevel("thiefGuildTutorial001", () => Host.Place("tutorial001"));
+        Host.AddToLevel("thiefGuildTutorial002", () => Host.Place("tutorial002"));
         StoryManager.Get();
         SaveData.story.Add("tutorial0", string.Empty);
         SaveData.story.Add("tutorial1", string.Empty);
@@ -32,6 +34,8 @@ public class StoryTests : GameTest
         Application.LoadLevel("thiefGuild");
         Host.Step();
 
-        Assert.Contains("LoadLevelAdditive thiefGuildTutorial002", log);
+        Assert.NotNull(GameObject.Find("tutorial002"));
+        Assert.Null(GameObject.Find("tutorial001"));
+        Assert.Equal("thiefGuild", Application.loadedLevelName);
     }
 }

@@ -57,9 +57,10 @@ namespace UnityEngine
     {
         public float pitch = 1;
         public float volume = 1;
-        public bool isPlaying;
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        int playedFrame = -1;
+        // no audio data: a played sound has ended by the next frame
+        public bool isPlaying { get { return playedFrame == Scene.frame; } }
+        public void Play() { playedFrame = Scene.frame; }
     }
 
     public sealed class Light : Behaviour
@@ -356,6 +357,8 @@ namespace UnityEngine
         {
             foreach (Animator a in Scene.Behaviours().OfType<Animator>())
             {
+                // the goals start from the pose: what was set last frame is gone
+                a.ikPositions.Clear();
                 Scene.SendTo(a.gameObject, "OnAnimatorIK", 0);
             }
         }
@@ -367,7 +370,8 @@ namespace UnityEngine
         }
     }
 
-    // walks straight to its destination at its speed and faces where it walks
+    // walks straight to its destination at its speed and faces where it walks; a new destination
+    // resumes it, as Unity 4's agent did
     public sealed class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f;
@@ -386,6 +390,7 @@ namespace UnityEngine
             }
             target = position;
             hasPath = true;
+            stopped = false;
             return true;
         }
 

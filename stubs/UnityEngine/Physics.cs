@@ -1,5 +1,6 @@
-// Stand-in for the Unity 4 engine (UnityEngine.dll): physics on axis-aligned boxes (rotation is
-// ignored). Rays, overlaps, casts, triggers and the character controller's moves.
+// Stand-in for the Unity 4 engine (UnityEngine.dll): physics on boxes. A box or mesh collider turns
+// with its transform: rays and the character controller test it in its own frame; overlaps, casts and
+// triggers use the world box around it. Rays, overlaps, casts, triggers and the character controller's moves.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,9 +45,44 @@ namespace UnityEngine
         public bool isTrigger;
         public PhysicMaterial material = new PhysicMaterial();
 
-        public Bounds bounds { get { return Box(); } }
+        // the world box around the collider's own box
+        public Bounds bounds
+        {
+            get
+            {
+                Bounds own = Box();
+                Vector3 size = Vector3.zero;
+                for (int i = 0; i < 3; i++)
+                {
+                    size += Abs(Rotation * Axis(i)) * own.size[i];
+                }
+                return new Bounds(own.center, size);
+            }
+        }
 
+        // the box in its own frame: its center in the world and its size along its own axes
         internal virtual Bounds Box() { return new Bounds(transform.position, Abs(transform.lossyScale)); }
+
+        internal virtual Quaternion Rotation { get { return Quaternion.identity; } }
+
+        // a box whose axes are not the world's
+        internal bool turned
+        {
+            get
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    Vector3 a = Abs(Rotation * Axis(i));
+                    if (Math.Max(a.x, Math.Max(a.y, a.z)) < 0.9999f)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        internal static Vector3 Axis(int i) { Vector3 a = Vector3.zero; a[i] = 1; return a; }
 
         internal static Vector3 Abs(Vector3 v) { return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }
     }
@@ -59,11 +95,16 @@ namespace UnityEngine
         internal override Bounds Box()
         {
             Vector3 s = transform.lossyScale;
-            return new Bounds(transform.position + Vector3.Scale(s, center), Abs(Vector3.Scale(s, size)));
+            return new Bounds(transform.position + transform.rotation * Vector3.Scale(s, center), Abs(Vector3.Scale(s, size)));
         }
+
+        internal override Quaternion Rotation { get { return transform.rotation; } }
     }
 
-    public sealed class MeshCollider : Collider { }
+    public sealed class MeshCollider : Collider
+    {
+        internal override Quaternion Rotation { get { return transform.rotation; } }
+    }
 
     public sealed class CharacterController : Collider
     {
@@ -79,7 +120,8 @@ namespace UnityEngine
             return new Bounds(transform.position + Vector3.Scale(s, center), Vector3.Scale(s, size));
         }
 
-        // moves axis by axis, stopping flush against the first solid box of another object
+        // moves axis by axis, stopping flush against the first solid box of another object; then out of
+        // each turned box it went into, along the face it went in least
         public CollisionFlags Move(Vector3 motion)
         {
             CollisionFlags flags = CollisionFlags.None;
@@ -96,7 +138,7 @@ namespace UnityEngine
                 Collider stop = null;
                 foreach (Collider c in Physics.Colliders())
                 {
-                    if (c.isTrigger || c.gameObject == gameObject || Physics.Ignored(this, c))
+                    if (c.isTrigger || c.gameObject == gameObject || Physics.Ignored(this, c) || c.turned)
                     {
                         continue;
                     }
@@ -133,6 +175,37 @@ namespace UnityEngine
                         flags |= CollisionFlags.Sides;
                     }
                 }
+            }
+            foreach (Collider c in Physics.Colliders())
+            {
+                if (c.isTrigger || c.gameObject == gameObject || Physics.Ignored(this, c) || !c.turned)
+                {
+                    continue;
+                }
+                // the capsule's reach along each of the box's axes
+                Vector3 s = Abs(transform.lossyScale);
+                float r = radius * s.x, half = Math.Max(height * s.y / 2 - r, 0), least = float.MaxValue;
+                Bounds own = c.Box();
+                Vector3 local = Quaternion.Inverse(c.Rotation) * (Physics.BoundsOf(this).center - own.center), normal = Vector3.zero;
+                for (int i = 0; i < 3 && least > 0; i++)
+                {
+                    Vector3 axis = c.Rotation * Axis(i);
+                    float depth = own.extents[i] + Math.Abs(axis.y) * half + r - Math.Abs(local[i]);
+                    if (depth < least)
+                    {
+                        least = depth;
+                        normal = local[i] < 0 ? -axis : axis;
+                    }
+                }
+                if (least <= 0)
+                {
+                    continue;
+                }
+                transform.position += normal * least;
+                Vector3 point = Physics.BoundsOf(this).center - Vector3.up * Math.Sign(normal.y) * half - normal * r;
+                hits.Add(new ControllerColliderHit { controller = this, collider = c, point = point, normal = normal, moveDirection = motion.normalized, moveLength = motion.magnitude });
+                flags |= normal.y > 1e-3f ? CollisionFlags.Below : normal.y < -1e-3f ? CollisionFlags.Above : CollisionFlags.Sides;
+                isGrounded |= normal.y > 1e-3f;
             }
             foreach (ControllerColliderHit hit in hits)
             {
@@ -233,14 +306,17 @@ namespace UnityEngine
             bool found = false;
             foreach (Collider c in Colliders(layerMask))
             {
-                Bounds b = BoundsOf(c);
+                // in the box's own frame
+                Bounds b = c.Box();
+                Quaternion back = Quaternion.Inverse(c.Rotation);
+                Vector3 o = b.center + back * (origin - b.center);
                 float d;
                 Vector3 n;
-                if (!Inside(origin, b) && Intersect(origin, dir, b, out d, out n) && d <= best)
+                if (!Inside(o, b) && Intersect(o, back * dir, b, out d, out n) && d <= best)
                 {
                     best = d;
                     found = true;
-                    hitInfo = new RaycastHit { point = origin + dir * d, normal = n, distance = d, collider = c };
+                    hitInfo = new RaycastHit { point = origin + dir * d, normal = c.Rotation * n, distance = d, collider = c };
                 }
             }
             return found;

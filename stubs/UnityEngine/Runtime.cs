@@ -100,7 +100,16 @@ namespace UnityEngine
             Scene.LoadLevel(loadedLevel);
         }
 
-        public static void LoadLevelAdditive(string name) { Debug.Log("LoadLevelAdditive " + name); }
+        // places that level's objects beside what is loaded
+        public static void LoadLevelAdditive(string name)
+        {
+            if (!levels.Contains(name))
+            {
+                Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+                return;
+            }
+            Host.PlaceLevel(name);
+        }
 
         public static void Quit() { quit = true; }
 

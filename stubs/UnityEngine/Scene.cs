@@ -18,6 +18,7 @@ namespace UnityEngine
         static List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
         static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         internal static string pendingLevel;
+        internal static int frame;
 
         internal static void Reset()
         {
@@ -152,6 +153,7 @@ namespace UnityEngine
 
         internal static void Step()
         {
+            frame++;
             Time.deltaTime = 0.02f * Time.timeScale;
             Time.time += Time.deltaTime;
             Input.BeginFrame();
