@@ -1,20 +1,24 @@
 using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 
 public class PathFindingTests
 {
-    // a 5 x 5 grid; walled cells are not neighbours
+    // a 5 x 5 grid whose cells neighbour the eight around them; walled cells are not neighbours
     static AStar Grid(HashSet<(int, int)> walls)
     {
         return new AStar(node =>
         {
             List<AStarNode> list = new List<AStarNode>();
-            foreach ((int dx, int dy) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
+            for (int dx = -1; dx <= 1; dx++)
             {
-                int x = node.x + dx, y = node.y + dy;
-                if (x >= 0 && x < 5 && y >= 0 && y < 5 && !walls.Contains((x, y)))
+                for (int dy = -1; dy <= 1; dy++)
                 {
-                    list.Add(new AStarNode(x, y, 0));
+                    int x = node.x + dx, y = node.y + dy;
+                    if ((dx != 0 || dy != 0) && x >= 0 && x < 5 && y >= 0 && y < 5 && !walls.Contains((x, y)))
+                    {
+                        list.Add(new AStarNode(x, y, 0));
+                    }
                 }
             }
             return list;
@@ -22,20 +26,21 @@ public class PathFindingTests
     }
 
     [Fact]
-    public void ShortestPathGoesAroundAWall()
+    public void ShortestPathGoesAroundTwoWallsTakingTheBetterRouteToAnOpenCell()
     {
-        AStar astar = Grid(new HashSet<(int, int)> { (2, 0), (2, 1), (2, 2), (2, 3) });
+        AStar astar = Grid(new HashSet<(int, int)> { (1, 0), (1, 1), (3, 0), (3, 1) });
 
         Assert.True(astar.FindPath(0, 0, 0, 4, 0, 0, out List<AStarNode> path));
 
-        Assert.Equal(13, path.Count);
         Assert.True(path[0].Equals(new AStarNode(0, 0, 0)));
-        Assert.True(path[12].Equals(new AStarNode(4, 0, 0)));
-        Assert.Contains(path, n => n.Equals(new AStarNode(2, 4, 0)));
+        Assert.True(path[path.Count - 1].Equals(new AStarNode(4, 0, 0)));
+        float length = 0;
         for (int i = 1; i < path.Count; i++)
         {
-            Assert.Equal(1f, path[i].DistanceTo(path[i - 1]));
+            Assert.InRange(path[i].DistanceTo(path[i - 1]), 1, 1.5f);
+            length += path[i].DistanceTo(path[i - 1]);
         }
+        Assert.Equal(4 + 2 * Mathf.Sqrt(2), length, 3);
     }
 
     [Fact]

@@ -78,6 +78,38 @@ public class TutorialTests : GameTest
     }
 
     [Fact]
+    public void TwoTutorialsInARowSetTheirFlagsAndThiefGuildThenAddsTheThird()
+    {
+        foreach (string level in new[] { "000", "001" })
+        {
+            string dialog = level == "000" ? "tutorial" : "tutorial" + level;
+            Host.AddToLevel("thiefGuildTutorial" + level, () => Host.Place("master tag=Instructor: BoxCollider(center=0,1,0; size=1,2,1) Transform(position=0,0,3)"));
+            Host.AddToLevel("thiefGuildTutorial" + level, () => Host.Place("tutorial tag=TutorialManager: DialogPlayer(dialogFile=Texts/Dialogs/" + dialog
+                + "; localizationFile=Texts/Dialogs/tutorialLocalization) TutorialManager(tutorialState=RunStraight)"));
+        }
+        Host.AddToLevel("thiefGuildTutorial002", () => Host.Place("tutorial002"));
+        EnterLevel("thiefGuild");
+
+        foreach (string flag in new[] { "tutorial0", "tutorial1" })
+        {
+            Fire1();
+            Fire1();
+            Fire1();
+            GameObject.FindGameObjectWithTag("Player").GetComponent<MainCharacterControl>().SetPosition(Vector3.zero);
+            Host.Axis("Vertical", 1);
+            Host.Run(1);
+            Host.Axis("Vertical", 0);
+            Assert.True(Says("Well done!"));
+            Fire1();
+            Fire1();
+            Assert.True(SaveData.story.ContainsKey(flag));
+            Host.Run(FadeScreenManager.Get().fadeLength + 0.5f);
+        }
+        Assert.NotNull(GameObject.Find("tutorial002"));
+        Assert.DoesNotContain(log, l => l.StartsWith("Error"));
+    }
+
+    [Fact]
     public void RunAndSeeFailsWhenTheMasterIsLostFromSight()
     {
         Tutorial("RunAndSee", new Vector3(0, 0, 10));
@@ -100,18 +132,27 @@ public class RenoTests : GameTest
     {
         GameObject hero = EnterLevel("thiefGuild");
         string reno = "reno: DialogPlayer(dialogFile=Texts/Dialogs/reno; localizationFile=Texts/Dialogs/renoLocalization) Reno Transform(position=0,0,10)";
-        Host.Place(reno);
+        DialogPlayer first = Host.Place(reno).GetComponent<DialogPlayer>();
         Host.Step();
         Assert.True(Host.drawn.Exists(d => d.text == "Hi, I'm Reno."));
         GameManager.SetPlayInGameState();
 
-        Host.Place(reno);
+        Object.DestroyImmediate(first.gameObject);
+        DialogPlayer second = Host.Place(reno).GetComponent<DialogPlayer>();
         Host.Run(0.1f);
         Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
 
         SaveData.story.Add("griffonEgg", string.Empty);
         hero.GetComponent<MainCharacterControl>().SetPosition(new Vector3(0, 0, 8));
-        Host.Run(0.1f);
-        Assert.True(Host.drawn.Exists(d => d.text == "A griffon egg! Here is your reward."));
+        for (int i = 0; i < 2; i++)
+        {
+            Host.Run(0.1f);
+            Assert.True(Host.drawn.Exists(d => d.text == "A griffon egg! Here is your reward."));
+            Host.Press("Fire1");
+            Host.Step();
+            Host.Release("Fire1");
+            Assert.Equal(i + 1, second.GetNbQuit());
+        }
+        Assert.DoesNotContain(log, l => l.StartsWith("Error"));
     }
 }

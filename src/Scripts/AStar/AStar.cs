@@ -51,7 +51,7 @@ public class AStar
                     neighbor.h = neighbor.DistanceTo(endNode);
                     bNeighborIsBetter = true;
                 }
-                else if (tentativeGScore < neighbor.g)
+                else if (tentativeGScore < openSet.Find(item => item.Equals(neighbor)).g)
                 {
                     bNeighborIsBetter = true;
                 }
