@@ -95,7 +95,7 @@ static class Program
                 Host.Release(rest);
                 break;
             case "axis":
-                Host.Axis(args[0], float.Parse(args[1], CultureInfo.InvariantCulture));
+                Host.Axis(string.Join(" ", args.Take(args.Length - 1)), float.Parse(args[args.Length - 1], CultureInfo.InvariantCulture));
                 break;
             case "new":
                 Print("placed " + Host.Place(rest).name);
@@ -119,7 +119,7 @@ static class Program
                 Host.Set(component, member[1], string.Join(" ", args.Skip(2)));
                 break;
             case "send":
-                Find(args[0]).SendMessage(args[1]);
+                Find(args[0]).SendMessage(args[1], args.Length > 2 ? string.Join(" ", args.Skip(2)) : null);
                 break;
             case "show":
                 Flush();
@@ -131,7 +131,7 @@ static class Program
                 break;
             default:
                 Print("commands: wait S, click TEXT, key CODE, press NAME, release NAME, axis NAME V, "
-                    + "new LINE, spawn PATH [x,y,z], set OBJECT COMPONENT.MEMBER VALUE, send OBJECT MESSAGE, show OBJECT, level NAME");
+                    + "new LINE, spawn PATH [x,y,z], set OBJECT COMPONENT.MEMBER VALUE, send OBJECT MESSAGE [ARG], show OBJECT, level NAME");
                 break;
         }
     }

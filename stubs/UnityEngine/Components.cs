@@ -197,7 +197,7 @@ namespace UnityEngine
 
     public sealed class Animation : Behaviour, IEnumerable
     {
-        List<AnimationState> list = new List<AnimationState>();
+        internal List<AnimationState> list = new List<AnimationState>();
         public bool playAutomatically = true;
         public WrapMode wrapMode = WrapMode.Once;
 

@@ -175,13 +175,13 @@ namespace UnityEngine
             components.Add(c);
         }
 
-        public void SendMessage(string methodName)
+        public void SendMessage(string methodName, object value = null)
         {
             foreach (Component c in components.ToArray())
             {
-                if (c is Behaviour)
+                if (c is MonoBehaviour)
                 {
-                    Scene.Send((Behaviour)c, methodName);
+                    Scene.Send((MonoBehaviour)c, methodName, new[] { value });
                 }
             }
         }
