@@ -28,14 +28,6 @@ public class CombatTests : GameTest
         return (float)typeof(ia).GetField("life", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(guard);
     }
 
-    static void Tap(string button)
-    {
-        Host.Press(button);
-        Host.Step();
-        Host.Release(button);
-        Host.Step();
-    }
-
     [Fact]
     public void BoSlashHurtsAGuardOncePerSwingAndTheComboSwingsAgain()
     {
@@ -43,7 +35,7 @@ public class CombatTests : GameTest
         ia guard = Guard(new Vector3(0, 0, 0.9f));
         animator.SetFloat("AttackHitR", 1);
 
-        Tap("Fire1");
+        PressAndRelease("Fire1");
         Host.Run(0.1f);
         Assert.Equal(MainCharacterControl.State.Slash, control.GetState());
         Assert.Equal(4, Life(guard));
@@ -57,7 +49,7 @@ public class CombatTests : GameTest
 
         animator.SetFloat("AttackNext", 1);
         guard.transform.position = new Vector3(0, 5, 0.9f);
-        Tap("Fire1");
+        PressAndRelease("Fire1");
         animator.SetFloat("AttackEnd", 1);
         Host.Step();
         animator.SetFloat("AttackEnd", 0);

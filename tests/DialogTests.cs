@@ -15,14 +15,6 @@ public class DialogTests : GameTest
         return player;
     }
 
-    static void PressFire1()
-    {
-        Host.Press("Fire1");
-        Host.Step();
-        Host.Release("Fire1");
-        Host.Step();
-    }
-
     [Fact]
     public void PlayingShowsTheSpeakerAndLineAndFire1StepsThroughToTheEnd()
     {
@@ -38,14 +30,14 @@ public class DialogTests : GameTest
         Assert.True(Drew("Label: Master"));
         Assert.True(Drew("Label: Welcome to the guild, young thief."));
 
-        PressFire1();
+        PressAndRelease("Fire1");
         Assert.True(Drew("Label: Rock"));
         PlayerPrefs.SetInt("Language", 0);
         Host.Step();
         Assert.True(Drew("Label: Je suis prêt, maître."));
-        PressFire1();
+        PressAndRelease("Fire1");
         Assert.Empty(callbacks);
-        PressFire1();
+        PressAndRelease("Fire1");
 
         Assert.Equal(new List<string> { "Move" }, callbacks);
         Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
@@ -63,13 +55,13 @@ public class DialogTests : GameTest
         Host.Step();
 
         player.Play("Reward");
-        PressFire1();
+        PressAndRelease("Fire1");
         Assert.True(SaveData.story.ContainsKey("renoPaid"));
         Assert.Equal(25, SaveData.hero.money);
         Assert.Contains(Host.drawn, d => d.text.Contains("Money +25\n"));
 
         player.Play("Travel");
-        PressFire1();
+        PressAndRelease("Fire1");
         Host.Run(4.1f);
         Assert.Equal("fightDemo", Application.loadedLevelName);
 
@@ -78,7 +70,7 @@ public class DialogTests : GameTest
         player = Speaker(Text("Texts/Dialogs/tutorial"), Text("Texts/Dialogs/tutorialLocalization"));
         Host.Step();
         player.Play("Failed");
-        PressFire1();
+        PressAndRelease("Fire1");
         Host.Run(4.1f);
         Assert.Contains("Level 2 loaded thiefGuild(2)", log);
         Assert.False(player);
@@ -87,7 +79,7 @@ public class DialogTests : GameTest
             @"<localization languages=""fr en""><line key=""a"" fr=""a"" en=""a"" /></localization>");
         Host.Step();
         player.Play();
-        PressFire1();
+        PressAndRelease("Fire1");
         Assert.True(Host.quit);
     }
 }

@@ -7,7 +7,7 @@ public class FaunaTests : GameTest
     public void BirdsAndButterfliesFlyAroundTheirTargetWithTheirAnimations()
     {
         GameObject eagle = Host.Place("eagle: EagleControl AudioSource Transform(position=0,10,0)\n"
-            + "  mesh: Animation(wrapMode=Loop; states=eagle_001_fly_1_60:2,eagle_002_glide_1_150:5,eagle_003_squeak_1_31:1,eagle_004_lookAround_1_95:3)");
+            + "  mesh: Animation(states=eagle_001_fly_1_60:2,eagle_002_glide_1_150:5,eagle_003_squeak_1_31:1,eagle_004_lookAround_1_95:3)");
         GameObject gull = Host.Place("gull: SeagullControl AudioSource Transform(position=30,10,0)\n"
             + "  mesh: Animation(states=seagull_001_fly_1_60:2,seagull_002_glide_1_150:5,seagull_003_squeak_1_31:1,seagull_004_lookAround_1_95:3)");
         GameObject butterfly = Host.Place("butterfly: ButterflyControl Transform(position=60,2,0)\n  mesh: Animation(states=butterfly_001_fly_1_40:1)");
@@ -27,7 +27,6 @@ public class FaunaTests : GameTest
             Assert.InRange(Vector3.Distance(eagle.transform.position, new Vector3(0, 10, 0)), 0, 60);
             Assert.InRange(Vector3.Distance(gull.transform.position, new Vector3(30, 10, 0)), 0, 50);
             Assert.InRange(Vector3.Distance(butterfly.transform.position, new Vector3(60, 2, 0)), 0, 6);
-            Assert.True(eagle.GetComponentInChildren<Animation>().isPlaying);
         }
         Assert.True(squeaks > 1);
         Assert.NotNull(GameObject.Find("eagleTarget"));

@@ -6,13 +6,17 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts from a new scene, fresh save data, no save files and the English language.
+// Each test starts from a new scene, fresh save data, no save or prefs files and the English language.
 public abstract class GameTest
 {
     protected readonly List<string> log = new List<string>();
 
     protected GameTest()
     {
+        foreach (string file in Directory.GetFiles(".", "*.sav").Append("PlayerPrefs.txt"))
+        {
+            File.Delete(file);
+        }
         Host.Reset();
         Host.log = log.Add;
         SaveData.Clear();
@@ -22,10 +26,15 @@ public abstract class GameTest
         GameManager.SetGameGameState();
         PlayerPrefs.SetInt("Language", 1);
         UnityEngine.Random.seed = 1;
-        foreach (string file in Directory.GetFiles(".", "*.sav"))
-        {
-            File.Delete(file);
-        }
+    }
+
+    // a button pressed in one frame and let go in the next
+    protected static void PressAndRelease(string button)
+    {
+        Host.Press(button);
+        Host.Step();
+        Host.Release(button);
+        Host.Step();
     }
 
     protected static string Text(string path)

@@ -127,18 +127,6 @@ public class HeroTests : GameTest
         Host.Step();
         Assert.Equal(MainCharacterControl.State.Eject, control.GetState());
     }
-
-    [Fact]
-    public void SavePointAndFire1OpenTheSaveMenu()
-    {
-        Enter("save tag=SavePoint layer=2: BoxCollider(isTrigger=true; center=0,1,0; size=2,2,2)");
-
-        Host.Press("Fire1");
-        Host.Step();
-        Host.Release("Fire1");
-
-        Assert.Equal(MenuManager.MenuState.Save, MenuManager.Get().GetState());
-    }
 }
 
 public class SlopeTests : GameTest

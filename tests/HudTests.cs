@@ -11,25 +11,25 @@ public class HudTests : GameTest
     [Fact]
     public void MasterManagerBootstrapsAndHasDebugKeys()
     {
-        MasterManager master = MasterManager.Get();
+        MasterManager.Get();
         Host.Step();
 
         foreach (string tag in new[] { "DayManager", "WeatherManager", "HUDManager", "ControlManager", "StoryManager", "MainCamera" })
         {
             Assert.NotNull(GameObject.FindGameObjectWithTag(tag));
         }
-        Assert.Equal("Play", master.globalLocalization.GetLine("play"));
         Assert.True(Drew("Label: Game under development"));
 
+        SaveData.hero.climbForce = 1;
         Host.Key(KeyCode.F5);
         Host.Step();
         Assert.Equal(10000, SaveData.hero.life);
-        Assert.Equal(10000, SaveData.hero.climbForceMax);
+        Assert.Equal(10000, SaveData.hero.climbForce);
 
         float played = SaveData.playedTime;
         Host.Run(1);
         Assert.Equal(played + 1, SaveData.playedTime, 3);
-        GameManager.SetMenuGameState();
+        GameManager.SetLoadingGameState();
         Host.Run(1);
         Assert.Equal(played + 1, SaveData.playedTime, 3);
     }

@@ -5,13 +5,14 @@ using Xunit;
 public class SaveTests : GameTest
 {
     [Fact]
-    public void SaveMenuWritesASlotThatShowsTheLevelAndPlayedTime()
+    public void FireAtASavePointOpensTheSaveMenuWhoseSlotShowsTheLevelAndPlayedTime()
     {
+        Host.AddToLevel("fightDemo", () => Host.Place("save tag=SavePoint layer=2: BoxCollider(isTrigger=true; center=0,1,0; size=2,2,2)"));
         EnterLevel("fightDemo");
-        Host.Run(5);
+        Host.Run(4.9f);
 
-        MenuManager.Get().RunSaveMenu();
-        Host.Step();
+        PressAndRelease("Fire1");
+        Assert.Equal(MenuManager.MenuState.Save, MenuManager.Get().GetState());
         Assert.Equal(5, Host.drawn.FindAll(d => d.ToString() == "Button: Empty slot").Count);
         Assert.True(Host.Click("Empty slot"));
         Host.Step();

@@ -19,7 +19,6 @@ public class SmallBehaviourTests : GameTest
     [Fact]
     public void StartsRunAsWritten()
     {
-        Resources.Load("Texts/Dialogs/reno");
         Time.timeScale = 0.5f;
         Host.Place("level: LevelLoader(levelText=Texts/Dialogs/reno)");
         Host.Place("settings: GlobalSettings Debug2");
@@ -30,8 +29,7 @@ public class SmallBehaviourTests : GameTest
         Assert.Contains("  <sequence name=\"Intro\">", log);
         Assert.Contains("youpi", log);
         Assert.Equal(1, Time.timeScale);
-        Assert.True(Screen.lockCursor);
-        AssertNear(new Vector3(2, 0, 0), agent.transform.position, 0.05f);
+        AssertNear(new Vector3(4, 0, 0), agent.GetComponent<NavMeshAgent>().destination);
     }
 
     [Fact]

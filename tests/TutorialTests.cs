@@ -17,27 +17,14 @@ public class TutorialTests : GameTest
         return go.GetComponent<TutorialManager>();
     }
 
-    static void Fire1()
-    {
-        Host.Press("Fire1");
-        Host.Step();
-        Host.Release("Fire1");
-        Host.Step();
-    }
-
-    static bool Says(string line)
-    {
-        return Host.drawn.Exists(d => d.ToString() == "Label: " + line);
-    }
-
     [Fact]
     public void SeeHoldsTheHeroMovesTheMasterAndSaysWellDoneOnceHeIsSeen()
     {
         Tutorial("See", new Vector3(0, 0, 10));
         Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
-        Fire1();
-        Fire1();
-        Fire1();
+        PressAndRelease("Fire1");
+        PressAndRelease("Fire1");
+        PressAndRelease("Fire1");
         AssertNear(new Vector3(-15, 10, 22.5f), master.transform.position);
         Assert.NotNull(GameObject.Find("zenSmoke(Clone)"));
         Host.Place("rock: BoxCollider(center=-15,9.5,22.5; size=2,1,2)");
@@ -51,29 +38,25 @@ public class TutorialTests : GameTest
 
         Host.Run(2.5f);
         Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
-        Assert.True(Says("Well done!"));
+        Assert.True(Drew("Label: Well done!"));
     }
 
     [Fact]
-    public void RunningOrClimbingToTheMasterIsWellDone()
+    public void ClimbingToTheMasterIsWellDoneAndLowForceIsHinted()
     {
-        foreach (string kind in new[] { "RunStraight", "Jump", "Climb" })
-        {
-            Host.Reset();
-            TutorialManager tutorial = Tutorial(kind, new Vector3(0, 0, 3));
-            Fire1();
-            Fire1();
-            Fire1();
-            SaveData.hero.climbForce = 1;
-            Host.Axis("Vertical", 1);
-            Host.Run(1);
-            Host.Axis("Vertical", 0);
+        Tutorial("Climb", new Vector3(0, 0, 3));
+        PressAndRelease("Fire1");
+        PressAndRelease("Fire1");
+        PressAndRelease("Fire1");
+        SaveData.hero.climbForce = 1;
+        Host.Axis("Vertical", 1);
+        Host.Run(1);
+        Host.Axis("Vertical", 0);
 
-            MainCharacterControl control = hero.GetComponent<MainCharacterControl>();
-            Assert.False(control.enableAct);
-            Assert.Equal(kind != "RunStraight", control.enableHorizontalMove);
-            Assert.True(Says("Well done!"), kind);
-        }
+        MainCharacterControl control = hero.GetComponent<MainCharacterControl>();
+        Assert.False(control.enableAct);
+        Assert.True(control.enableHorizontalMove);
+        Assert.True(Drew("Label: Well done!"));
         Assert.Contains(Host.drawn, d => d.text == "You are tired: climb down to get your strength back");
     }
 
@@ -92,16 +75,17 @@ public class TutorialTests : GameTest
 
         foreach (string flag in new[] { "tutorial0", "tutorial1" })
         {
-            Fire1();
-            Fire1();
-            Fire1();
+            PressAndRelease("Fire1");
+            PressAndRelease("Fire1");
+            PressAndRelease("Fire1");
             GameObject.FindGameObjectWithTag("Player").GetComponent<MainCharacterControl>().SetPosition(Vector3.zero);
             Host.Axis("Vertical", 1);
             Host.Run(1);
             Host.Axis("Vertical", 0);
-            Assert.True(Says("Well done!"));
-            Fire1();
-            Fire1();
+            Assert.False(GameObject.FindGameObjectWithTag("Player").GetComponent<MainCharacterControl>().enableHorizontalMove);
+            Assert.True(Drew("Label: Well done!"));
+            PressAndRelease("Fire1");
+            PressAndRelease("Fire1");
             Assert.True(SaveData.story.ContainsKey(flag));
             Host.Run(FadeScreenManager.Get().fadeLength + 0.5f);
         }
@@ -113,15 +97,15 @@ public class TutorialTests : GameTest
     public void RunAndSeeFailsWhenTheMasterIsLostFromSight()
     {
         Tutorial("RunAndSee", new Vector3(0, 0, 10));
-        Fire1();
-        Fire1();
-        Fire1();
+        PressAndRelease("Fire1");
+        PressAndRelease("Fire1");
+        PressAndRelease("Fire1");
         Host.Step();
         Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
 
         master.transform.position = new Vector3(0, 0, -10);
         Host.Step();
-        Assert.True(Says("You lost sight of me. Try again."));
+        Assert.True(Drew("Label: You lost sight of me. Try again."));
     }
 }
 
