@@ -2,7 +2,6 @@
 // navigation components. Nothing is drawn or heard: they hold the values the scripts set and read;
 // cameras project, animations advance and agents walk.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -186,16 +185,12 @@ namespace UnityEngine
         public bool enabled;
         public AnimationClip clip;
 
-        public float normalizedTime
-        {
-            get { return length > 0 ? time / length : 0; }
-            set { time = value * length; }
-        }
+        public float normalizedTime { get { return length > 0 ? time / length : 0; } }
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+    public enum WrapMode { Once = 1, Loop = 2 }
 
-    public sealed class Animation : Behaviour, IEnumerable
+    public sealed class Animation : Behaviour
     {
         internal List<AnimationState> list = new List<AnimationState>();
         public bool playAutomatically = true;
@@ -286,8 +281,6 @@ namespace UnityEngine
             }
         }
 
-        public IEnumerator GetEnumerator() { return list.GetEnumerator(); }
-
         internal static void StepAll()
         {
             foreach (Animation a in Scene.Behaviours().OfType<Animation>())
@@ -318,7 +311,7 @@ namespace UnityEngine
         }
     }
 
-    public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+    public enum AvatarIKGoal { LeftFoot, RightFoot }
 
     public sealed class Avatar : Object { }
 
@@ -327,8 +320,6 @@ namespace UnityEngine
     {
         internal Dictionary<string, float> parameters = new Dictionary<string, float>();
         Dictionary<AvatarIKGoal, Vector3> ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
-        Dictionary<AvatarIKGoal, float> ikWeights = new Dictionary<AvatarIKGoal, float>();
-        float[] layerWeights = new float[4];
 
         public Avatar avatar;
         public bool stabilizeFeet;
@@ -347,11 +338,12 @@ namespace UnityEngine
         public float GetFloat(string name) { return Get(name); }
         public void SetFloat(string name, float value) { parameters[name] = value; }
 
-        public void SetLayerWeight(int layer, float weight) { layerWeights[layer] = weight; }
+        // no pose is blended here: the weights have nothing to weigh
+        public void SetLayerWeight(int layer, float weight) { }
 
         public Vector3 GetIKPosition(AvatarIKGoal goal) { Vector3 v; return ikPositions.TryGetValue(goal, out v) ? v : transform.position; }
         public void SetIKPosition(AvatarIKGoal goal, Vector3 position) { ikPositions[goal] = position; }
-        public void SetIKPositionWeight(AvatarIKGoal goal, float weight) { ikWeights[goal] = weight; }
+        public void SetIKPositionWeight(AvatarIKGoal goal, float weight) { }
 
         internal static void StepAll()
         {

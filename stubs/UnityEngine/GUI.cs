@@ -5,9 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, UpperCenter, MiddleLeft, MiddleRight, LowerLeft, LowerRight }
 
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+    public enum ScaleMode { StretchToFill, ScaleToFit }
 
     public sealed class GUIStyleState
     {
@@ -23,7 +23,7 @@ namespace UnityEngine
 
     public sealed class GUISkin : Object
     {
-        public GUIStyle label = new GUIStyle(), button = new GUIStyle(), toggle = new GUIStyle(), box = new GUIStyle();
+        public GUIStyle label = new GUIStyle(), button = new GUIStyle(), toggle = new GUIStyle();
         public GUIStyle[] customStyles;
 
         public GUISkin() : this(0) { }

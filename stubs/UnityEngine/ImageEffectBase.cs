@@ -1,10 +1,9 @@
 // Stand-in for ImageEffectBase, the base class of Unity's standard-assets image effects (outside
-// code, the base of ColorEffect): it holds the effect's shader and makes the material it sets.
+// code, the base of ColorEffect): it makes the material the effect sets.
 using UnityEngine;
 
 public class ImageEffectBase : MonoBehaviour
 {
-    public Shader shader;
     Material effectMaterial;
 
     protected Material material
@@ -13,7 +12,7 @@ public class ImageEffectBase : MonoBehaviour
         {
             if (effectMaterial == null)
             {
-                effectMaterial = new Material(shader);
+                effectMaterial = new Material((Shader)null);
             }
             return effectMaterial;
         }

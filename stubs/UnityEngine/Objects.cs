@@ -43,7 +43,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Destroy(obj, 0); }
         public static void Destroy(Object obj, float t) { Scene.DestroyLater(obj, t); }
-        public static void DestroyObject(Object obj) { Destroy(obj, 0); }
         public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { Scene.DestroyNow(obj); }
 
@@ -106,7 +105,6 @@ namespace UnityEngine
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
 
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
 
@@ -246,7 +244,7 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
+        public string tag { get { return owner.tag; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
 
         public Camera camera { get { return owner.camera; } }
@@ -254,13 +252,11 @@ namespace UnityEngine
         public AudioSource audio { get { return owner.audio; } }
         public Renderer renderer { get { return owner.renderer; } }
         public Collider collider { get { return owner.collider; } }
-        public Light light { get { return owner.light; } }
 
         public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
-        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 
         // a copy for Instantiate: the engine's components keep all their state
         internal virtual void CopyFrom(Component source, Func<object, object> map)
@@ -381,8 +377,8 @@ namespace UnityEngine
             set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
+        public Vector3 localEulerAngles { set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }

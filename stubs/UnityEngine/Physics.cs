@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum PhysicMaterialCombine { Average, Multiply, Minimum, Maximum }
+    public enum PhysicMaterialCombine { Average }
 
     public sealed class PhysicMaterial : Object
     {
@@ -24,19 +24,14 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider ? collider.transform : null; } }
     }
 
     public sealed class ControllerColliderHit
     {
-        public CharacterController controller;
         public Collider collider;
         public Vector3 point;
         public Vector3 normal;
-        public Vector3 moveDirection;
-        public float moveLength;
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public class Collider : Component
@@ -164,7 +159,7 @@ namespace UnityEngine
                     normal[axis] = motion[axis] > 0 ? -1 : 1;
                     Vector3 point = (Vector3.Max(moved.min, other.min) + Vector3.Min(moved.max, other.max)) / 2;
                     point[axis] = motion[axis] > 0 ? moved.max[axis] : moved.min[axis];
-                    hits.Add(new ControllerColliderHit { controller = this, collider = stop, point = point, normal = normal, moveDirection = motion.normalized, moveLength = motion.magnitude });
+                    hits.Add(new ControllerColliderHit { collider = stop, point = point, normal = normal });
                     if (axis == 1)
                     {
                         flags |= motion.y < 0 ? CollisionFlags.Below : CollisionFlags.Above;
@@ -203,7 +198,7 @@ namespace UnityEngine
                 }
                 transform.position += normal * least;
                 Vector3 point = Physics.BoundsOf(this).center - Vector3.up * Math.Sign(normal.y) * half - normal * r;
-                hits.Add(new ControllerColliderHit { controller = this, collider = c, point = point, normal = normal, moveDirection = motion.normalized, moveLength = motion.magnitude });
+                hits.Add(new ControllerColliderHit { collider = c, point = point, normal = normal });
                 flags |= normal.y > 1e-3f ? CollisionFlags.Below : normal.y < -1e-3f ? CollisionFlags.Above : CollisionFlags.Sides;
                 isGrounded |= normal.y > 1e-3f;
             }

@@ -24,7 +24,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Escape, Return, Space, P, F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
+        Escape, P, F1, F2, F3, F5
     }
 
     public static class Input
@@ -139,8 +139,7 @@ namespace UnityEngine
             return d;
         }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { int v; return ints.TryGetValue(key, out v) ? v : defaultValue; }
+        public static int GetInt(string key) { int v; return ints.TryGetValue(key, out v) ? v : 0; }
         public static void SetInt(string key, int value) { ints[key] = value; }
         public static void Save() { File.WriteAllLines(file, ints.Select(kv => kv.Key + "=" + kv.Value)); }
         internal static void Reload() { ints = Read(); }
