@@ -6,15 +6,14 @@ public class TutorialTests : GameTest
     GameObject hero;
     GameObject master;
 
-    TutorialManager Tutorial(string kind, Vector3 masterPosition)
+    void Tutorial(string kind, Vector3 masterPosition)
     {
         hero = EnterLevel("thiefGuildTutorial000");
         master = Host.Place("master tag=Instructor: BoxCollider(center=0,1,0; size=1,2,1) Transform(position="
             + masterPosition.x + "," + masterPosition.y + "," + masterPosition.z + ")");
-        GameObject go = Host.Place("tutorial tag=TutorialManager: DialogPlayer(dialogFile=Texts/Dialogs/tutorial; "
+        Host.Place("tutorial tag=TutorialManager: DialogPlayer(dialogFile=Texts/Dialogs/tutorial; "
             + "localizationFile=Texts/Dialogs/tutorialLocalization) TutorialManager(tutorialState=" + kind + ")");
         Host.Step();
-        return go.GetComponent<TutorialManager>();
     }
 
     [Fact]
