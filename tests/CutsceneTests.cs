@@ -27,6 +27,7 @@ public class CutsceneTests : GameTest
         Assert.Equal(boat.transform, hero.transform.parent);
         AssertNear(new Vector3(48, 1, 57.9f), hero.transform.position);
 
+        Assert.False(hero.animation.isPlaying);
         intro.SendMessage("Scene000PlayerStartsRunning");
         Host.Step();
         Assert.Null(hero.transform.parent);

@@ -7,18 +7,13 @@ public class EffectTests : GameTest
     public void CloudsCircleTheCameraAndThePlaneFollowsIt()
     {
         Host.Place("camera tag=MainCamera: Camera Transform(position=100,5,-40)");
-        Host.Place("cloudTemplate active=false: CloudControl\n  puff: MeshRenderer");
-        GameObject sky = Host.Place("sky: CloudGenerator(cloud=cloudTemplate; nbClouds=5) Transform(position=0,800,0)");
+        Host.Place("sky: Transform(position=0,800,0)\n  cloudTemplate: CloudControl\n    puff: MeshRenderer\n  clouds: CloudGenerator(cloud=cloudTemplate; nbClouds=5)");
         GameObject sea = Host.Place("sea: PlaneFollow Transform(position=0,-1,0)");
         Host.Run(0.5f);
 
-        Assert.Equal(5, sky.transform.childCount);
-        foreach (Transform cloud in sky.transform)
-        {
-            cloud.gameObject.SetActive(true);
-        }
-        Host.Step();
-        foreach (Transform cloud in sky.transform)
+        Transform clouds = GameObject.Find("clouds").transform;
+        Assert.Equal(5, clouds.childCount);
+        foreach (Transform cloud in clouds)
         {
             Vector3 flat = cloud.position - new Vector3(100, 800, -40);
             Assert.InRange(flat.magnitude, 4299, 4401);

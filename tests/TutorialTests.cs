@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -111,31 +112,32 @@ public class TutorialTests : GameTest
 public class RenoTests : GameTest
 {
     [Fact]
-    public void RenoSpeaksOncePerGameAndRewardsTheGriffonEgg()
+    public void RenoSpeaksOncePerGameAndTheGriffonEggsRewardReloadsTheLevel()
     {
+        Host.AddToLevel("thiefGuild", () => Host.Place("reno: DialogPlayer(dialogFile=Texts/Dialogs/reno; localizationFile=Texts/Dialogs/renoLocalization) Reno Transform(position=0,0,10)"));
         GameObject hero = EnterLevel("thiefGuild");
-        string reno = "reno: DialogPlayer(dialogFile=Texts/Dialogs/reno; localizationFile=Texts/Dialogs/renoLocalization) Reno Transform(position=0,0,10)";
-        DialogPlayer first = Host.Place(reno).GetComponent<DialogPlayer>();
-        Host.Step();
         Assert.True(Host.drawn.Exists(d => d.text == "Hi, I'm Reno."));
-        GameManager.SetPlayInGameState();
-
-        Object.DestroyImmediate(first.gameObject);
-        DialogPlayer second = Host.Place(reno).GetComponent<DialogPlayer>();
-        Host.Run(0.1f);
+        PressAndRelease("Fire1");
+        PressAndRelease("Fire1");
         Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
 
         SaveData.story.Add("griffonEgg", string.Empty);
         hero.GetComponent<MainCharacterControl>().SetPosition(new Vector3(0, 0, 8));
-        for (int i = 0; i < 2; i++)
-        {
-            Host.Run(0.1f);
-            Assert.True(Host.drawn.Exists(d => d.text == "A griffon egg! Here is your reward."));
-            Host.Press("Fire1");
-            Host.Step();
-            Host.Release("Fire1");
-            Assert.Equal(i + 1, second.GetNbQuit());
-        }
+        Host.Run(0.1f);
+        Assert.True(Host.drawn.Exists(d => d.text == "A griffon egg! Here is your reward."));
+        PressAndRelease("Fire1");
+        Host.Run(4.1f);
+
+        Assert.Equal(100, SaveData.hero.money);
+        Assert.Equal(2, log.Count(l => l.StartsWith("Level 2 loaded thiefGuild")));
+        Assert.DoesNotContain(Host.drawn, d => d.text == "Hi, I'm Reno.");
+        Assert.Equal(GameManager.GameState.Game, GameManager.GetGameState());
+        Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
+        hero = GameObject.FindGameObjectWithTag("Player");
+        AssertNear(Vector3.zero, hero.transform.position);
+        Host.Axis("Vertical", 1);
+        Host.Run(1);
+        Assert.True(hero.transform.position.magnitude > 2);
         Assert.DoesNotContain(log, l => l.StartsWith("Error"));
     }
 }
