@@ -161,5 +161,11 @@ public class SlopeTests : GameTest
         Assert.True(hero.transform.position.y > 1.5f);
         Assert.Equal(MainCharacterControl.State.Run, control.GetState());
         Assert.DoesNotContain("Set Slide", log);
+
+        Host.Axis("Vertical", 0);
+        Host.Run(0.5f);
+        Vector3 standing = hero.transform.position;
+        Host.Run(10);
+        AssertNear(standing, hero.transform.position);
     }
 }

@@ -47,12 +47,14 @@ public class MenuTests : GameTest
     {
         string output = RunStart("wait 1", "click Play", "wait 5", "new fightDemo", "new spawn tag=PlayerSpawn parent=fightDemo: Transform(position=0,0,0)",
             "new ground: BoxCollider(center=0,-0.5,0; size=40,1,40)", "wait 0.5", "axis Mouse X 1", "wait 0.3", "axis Mouse X 0",
-            "new cut: CutSceneManager Animation(playAutomatically=false; states=intro:5,outro:3)", "send cut Play outro", "wait 0.1",
+            "new cut: CutSceneManager Animation(playAutomatically=false; states=intro:5,outro:3)", "send cut Play outro",
+            "new guide: DialogPlayer(dialogFile=Texts/Dialogs/tutorial; localizationFile=Texts/Dialogs/tutorialLocalization)", "send guide Play WellDone", "wait 0.1",
             "show mainCamera(Clone)", "show cut", "show hero");
 
         Assert.Contains("rotation (15.0, 45.0, 0.0) scale (1.0, 1.0, 1.0)", output);
         Assert.Contains("  Camera: enabled=True", output);
         Assert.Contains("playing=outro ", output);
+        Assert.Contains("Label: Well done!", output);
         Assert.Contains(" IsRunning=0", output);
     }
 

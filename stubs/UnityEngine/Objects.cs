@@ -179,7 +179,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour)
                 {
-                    Scene.Send((MonoBehaviour)c, methodName, new[] { value });
+                    Scene.Send((MonoBehaviour)c, methodName, value == null ? new object[0] : new[] { value });
                 }
             }
         }

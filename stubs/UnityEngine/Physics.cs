@@ -196,7 +196,8 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                transform.position += normal * least;
+                // a walkable face (no steeper than the 45 degree slope limit) holds the controller up, a steeper one pushes it off
+                transform.position += normal.y >= Mathf.Cos(45 * Mathf.Deg2Rad) ? Vector3.up * (least / normal.y) : normal * least;
                 Vector3 point = Physics.BoundsOf(this).center - Vector3.up * Math.Sign(normal.y) * half - normal * r;
                 hits.Add(new ControllerColliderHit { collider = c, point = point, normal = normal });
                 flags |= normal.y > 1e-3f ? CollisionFlags.Below : normal.y < -1e-3f ? CollisionFlags.Above : CollisionFlags.Sides;

@@ -61,16 +61,17 @@ namespace UnityEngine
             return list;
         }
 
-        static MethodInfo Method(Type type, string name)
+        // the method of that name, the form that takes as many arguments as are sent first
+        static MethodInfo Method(Type type, string name, int count = -1)
         {
-            string key = type.FullName + "." + name;
+            string key = type.FullName + "." + name + "/" + count;
             MethodInfo m;
             if (!methods.TryGetValue(key, out m))
             {
                 for (Type t = type; m == null && t != null && t != typeof(Component); t = t.BaseType)
                 {
                     m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(mi => mi.Name == name);
+                        .OrderBy(mi => mi.GetParameters().Length != count).FirstOrDefault(mi => mi.Name == name);
                 }
                 methods[key] = m;
             }
@@ -82,7 +83,7 @@ namespace UnityEngine
         // calls a message on a behaviour as Unity does: an exception is logged and the frame goes on
         internal static void Send(Behaviour b, string name, params object[] args)
         {
-            MethodInfo m = Method(b.GetType(), name);
+            MethodInfo m = Method(b.GetType(), name, args.Length);
             if (m == null || b.destroyed || b.gameObject.destroyed)
             {
                 return;
