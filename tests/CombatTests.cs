@@ -172,9 +172,9 @@ public class ZoneTests : GameTest
     [Fact]
     public void ASafeZoneBringsTheHeroBackToTheLastCheckZoneWithTheCamera()
     {
+        Host.AddToLevel("fightDemo", () => Host.Place("check layer=2: BoxCollider(isTrigger=true; center=0,1,3; size=4,2,1) CheckZone"));
+        Host.AddToLevel("fightDemo", () => Host.Place("safe layer=2: BoxCollider(isTrigger=true; center=0,1,8; size=4,2,1) SafeZone"));
         GameObject hero = EnterLevel("fightDemo");
-        Host.Place("check layer=2: BoxCollider(isTrigger=true; center=0,1,3; size=4,2,1) CheckZone");
-        Host.Place("safe layer=2: BoxCollider(isTrigger=true; center=0,1,8; size=4,2,1) SafeZone");
         Host.Place("goal tag=Goal: BoxCollider(center=0,1,12; size=4,2,1) Goal");
         Host.Run(0.1f);
 

@@ -20,6 +20,7 @@ public class DialogTests : GameTest
     {
         EnterLevel("thiefGuild");
         DialogPlayer player = Speaker(Text("Texts/Dialogs/tutorial"), Text("Texts/Dialogs/tutorialLocalization"));
+        DialogPlayer other = Speaker(Text("Texts/Dialogs/reno"), Text("Texts/Dialogs/renoLocalization"));
         List<string> callbacks = new List<string>();
         player.SetCallback(d => callbacks.Add(d.GetAction()));
         Host.Step();
@@ -29,6 +30,7 @@ public class DialogTests : GameTest
         Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
         Assert.True(Drew("Label: Master"));
         Assert.True(Drew("Label: Welcome to the guild, young thief."));
+        Assert.Single(Host.drawn, d => d.ToString().StartsWith("Box"));
 
         PressAndRelease("Fire1");
         Assert.True(Drew("Label: Rock"));
@@ -42,6 +44,7 @@ public class DialogTests : GameTest
         Assert.Equal(new List<string> { "Move" }, callbacks);
         Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
         Assert.Equal(1, player.GetNbQuit());
+        Assert.Equal(0, other.GetNbQuit());
     }
 
     [Fact]

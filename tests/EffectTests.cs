@@ -50,7 +50,7 @@ public class EffectTests : GameTest
         GameObject offset = Host.Place("offset: AnimationOffset Transform(position=0,0,5)\n  mesh: Animation(states=idle:10)");
         GameObject tuft = Host.Place("tuft: GrassTuftControl\n  mesh: Animation(states=grassTuft_001_wind_1_250:10)");
         Host.Place("curlTemplate: Transform(position=0,-100,0)\n  mesh: Animation(playAutomatically=false; states=windCurl1:1,windCurl2:1,windCurl3:1)");
-        Host.Place("curls: WindCurlGenerator(windCurl=curlTemplate; period=0.02) Transform(localScale=4,1,4)");
+        Host.Place("curls: WindCurlGenerator(windCurl=curlTemplate; period=0.02; maxCurls=3) Transform(localScale=4,1,4)");
         GameObject sound = Host.Place("sound: AudioSource SoundVariation(pitchVariation=0.5) DelayedKill(delay=0.5)");
         Host.Step();
         Assert.True(sound.audio.isPlaying);
@@ -69,6 +69,7 @@ public class EffectTests : GameTest
         Assert.Equal(0.5f, tuft.GetComponentInChildren<Animation>()["grassTuft_001_wind_1_250"].speed);
         Assert.InRange(tuft.transform.localScale.x, 0.5f, 1.5f);
         Assert.False(sound);
+        Assert.Equal(3, GameObject.Find("curls").transform.childCount);
 
         Host.Run(5);
         Assert.True(offset.GetComponentInChildren<Animation>()["idle"].time > 0.5f);
@@ -87,11 +88,9 @@ public class EffectTests : GameTest
         Material effect = camera.GetComponent<ShownColorEffect>().Shown;
         Assert.Equal(0.7f, effect.GetFloat("_ColorPower"));
         Assert.Equal(1, effect.GetColor("_Color").r);
-        Assert.Equal("planches", board.renderer.material.GetTexture("_mainTex").name);
-        float foot = walker.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.LeftFoot).y;
-        Host.Run(0.04f);
-        Assert.Equal(1, foot, 3);
-        Assert.Equal(foot, walker.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.LeftFoot).y);
+        Assert.Equal("planches", board.renderer.material.GetTexture("_MainTex").name);
+        Assert.Equal(1.5f, Host.IKPosition(walker.GetComponent<Animator>(), AvatarIKGoal.LeftFoot).y, 3);
+        Assert.DoesNotContain(log, line => line.StartsWith("Error"));
         Assert.Equal(1, box.transform.position.y, 3);
     }
 }

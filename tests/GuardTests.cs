@@ -20,7 +20,8 @@ public class GuardTests : GameTest
     [Fact]
     public void AGuardPatrolsItsPathAndTracksTheHeroItSees()
     {
-        Enter(new Vector3(10, 0, 10));
+        Enter(new Vector3(10, 0, 12.5f));
+        AssertNear(new Vector3(10, 0, 10), guard.transform.position, 0.05f);
         hero.GetComponent<MainCharacterControl>().SetPosition(new Vector3(10, 0, -5));
         guard.ammo = 0;
 
@@ -83,6 +84,8 @@ public class GuardTests : GameTest
         Assert.NotEqual(ia.State.Stunned, guard.GetState());
 
         guard.SetDamage(10, Vector3.zero);
+        Assert.Equal(ia.State.Sleep, guard.GetState());
+        guard.SetTrackState();
         Assert.Equal(ia.State.Sleep, guard.GetState());
         Host.Run(1);
         Assert.Contains(Host.drawn, d => d.ToString() == "Label: Z" || d.ToString() == "Label: Zz" || d.ToString() == "Label: Zzz");

@@ -52,6 +52,7 @@ public class HudTests : GameTest
 
         Host.Press("Fire4");
         Host.Step();
+        Assert.True(ControlManager.Get().GetMenuDown());
         Host.Release("Fire4");
         Assert.Equal(GameManager.InGameState.Menu, GameManager.GetInGameState());
         Assert.True(Host.Click("graple"));

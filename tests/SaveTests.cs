@@ -30,6 +30,7 @@ public class SaveTests : GameTest
         SaveData.hero.life = 3;
         SaveData.hero.money = 7;
         SaveData.story.Add("griffonEgg", string.Empty);
+        SaveData.inventory.secondary = ItemName.Arrow;
         DayManager.Get().normalizedTime = 0.6f;
         SaveLoadManager.Get().Save("slot1.sav");
         File.WriteAllText("slot2.sav", "not a save");
@@ -51,6 +52,7 @@ public class SaveTests : GameTest
         Assert.Equal(3, SaveData.hero.life);
         Assert.Equal(7, SaveData.hero.money);
         Assert.True(SaveData.story.ContainsKey("griffonEgg"));
+        Assert.Equal(ItemName.Arrow, SaveData.inventory.secondary);
         Assert.InRange(DayManager.Get().normalizedTime, 0.6f, 0.61f);
         Assert.Equal(GameManager.GameState.Game, GameManager.GetGameState());
     }

@@ -27,15 +27,6 @@ public class IKCorrect : MonoBehaviour {
         Vector3 up = Vector3.up;
         anim.SetIKPosition(AvatarIKGoal.LeftFoot, fpos + up * -.5f);
         anim.SetIKPosition(AvatarIKGoal.RightFoot, fpos2 + up * -.5f);
-    }
-
-    void LateUpdate()
-    {
-        Vector3 fpos = anim.GetIKPosition(AvatarIKGoal.LeftFoot);
-        Vector3 fpos2 = anim.GetIKPosition(AvatarIKGoal.RightFoot);
-        Vector3 up = Vector3.up;
-        anim.SetIKPosition(AvatarIKGoal.LeftFoot, fpos + up * -.5f);
-        anim.SetIKPosition(AvatarIKGoal.RightFoot, fpos2 + up * -.5f);
         anim.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 1);
         anim.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1);
     }

@@ -320,6 +320,8 @@ namespace UnityEngine
     {
         internal Dictionary<string, float> parameters = new Dictionary<string, float>();
         Dictionary<AvatarIKGoal, Vector3> ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
+        Dictionary<AvatarIKGoal, float> ikWeights = new Dictionary<AvatarIKGoal, float>();
+        bool inIK;
 
         public Avatar avatar;
         public bool stabilizeFeet;
@@ -341,9 +343,27 @@ namespace UnityEngine
         // no pose is blended here: the weights have nothing to weigh
         public void SetLayerWeight(int layer, float weight) { }
 
-        public Vector3 GetIKPosition(AvatarIKGoal goal) { Vector3 v; return ikPositions.TryGetValue(goal, out v) ? v : transform.position; }
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 position) { ikPositions[goal] = position; }
-        public void SetIKPositionWeight(AvatarIKGoal goal, float weight) { }
+        // IK goals and weights are only read and set inside OnAnimatorIK, as in Unity
+        bool InIK()
+        {
+            if (!inIK)
+            {
+                Debug.LogError("Setting and getting IK Goals should only be done in OnAnimatorIK");
+            }
+            return inIK;
+        }
+
+        public Vector3 GetIKPosition(AvatarIKGoal goal) { Vector3 v; return InIK() && ikPositions.TryGetValue(goal, out v) ? v : transform.position; }
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 position) { if (InIK()) ikPositions[goal] = position; }
+        public void SetIKPositionWeight(AvatarIKGoal goal, float weight) { if (InIK()) ikWeights[goal] = weight; }
+
+        // where the goal ended up this frame: the pose moved toward the goal by its weight
+        internal Vector3 IKResult(AvatarIKGoal goal)
+        {
+            Vector3 v;
+            float w;
+            return ikPositions.TryGetValue(goal, out v) && ikWeights.TryGetValue(goal, out w) ? Vector3.Lerp(transform.position, v, w) : transform.position;
+        }
 
         internal static void StepAll()
         {
@@ -351,7 +371,10 @@ namespace UnityEngine
             {
                 // the goals start from the pose: what was set last frame is gone
                 a.ikPositions.Clear();
+                a.ikWeights.Clear();
+                a.inIK = true;
                 Scene.SendTo(a.gameObject, "OnAnimatorIK", 0);
+                a.inIK = false;
             }
         }
 

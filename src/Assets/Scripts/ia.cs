@@ -184,7 +184,7 @@ public class ia : MonoBehaviour {
 	}
 
 	public void SetTrackState(){
-		if(state==State.Sleep && state==State.Float){
+		if(state==State.Sleep || state==State.Float){
 			return;
 		}
 		state=State.Track;
@@ -404,7 +404,7 @@ public class ia : MonoBehaviour {
 			foreach(Collider col in neighbours){
 				if(col.tag=="Path"){
 					Vector3 diff=col.transform.position-pos;
-					float vDist=diff.sqrMagnitude;
+					float vDist=diff.magnitude;
 					if(vDist<d){
 						nearestPath=col.gameObject;
 						d=vDist;
@@ -565,7 +565,7 @@ public class ia : MonoBehaviour {
 		//normal
 		if(state==State.Normal){
 
-			if(navMeshAgent.remainingDistance<0.2){
+			if(!navMeshAgent.pathPending && navMeshAgent.remainingDistance<0.2){
 				if(size>1){
 					Debug.Log (this.name + " nextMove");
 					index=(index+1)%size;
@@ -759,6 +759,7 @@ public class ia : MonoBehaviour {
 			Vector3.Dot(Camera.main.transform.forward, positionInit-Camera.main.transform.position) < 0
 		){
 			Instantiate(Resources.Load ("Prefabs/Characters/Pirate/pirateRoot"), positionInit, rotationInit);
+			Destroy(lineRenderer.sharedMaterial);
 			Destroy(gameObject);
 		}
 	}

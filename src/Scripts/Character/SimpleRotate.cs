@@ -20,7 +20,7 @@ public class SimpleRotate : MonoBehaviour
     void Update()
     {
         ry += speed * Time.deltaTime;
-        transform.rotation = Quaternion.Euler(transform.rotation.x, ry, transform.rotation.z);
+        transform.rotation = Quaternion.Euler(transform.eulerAngles.x, ry, transform.eulerAngles.z);
     }
     #endregion Methods
 }

@@ -63,6 +63,7 @@ public class SaveData : ISerializable
 	public SaveData(SerializationInfo info, StreamingContext ctxt)
 	{
 		// Reset the property value using the GetValue method.
+		inventory = (InventorySaveData)info.GetValue("inventory", typeof(InventorySaveData));
 		playerPosition = ((Vector3S)info.GetValue("playerPosition", typeof(Vector3S))).V3;
 		lastCheckZonePosition = ((Vector3S)info.GetValue("lastCheckZonePosition", typeof(Vector3S))).V3;
 		playedTime = (float)info.GetValue("playedTime", typeof(float));
@@ -83,6 +84,7 @@ public class SaveData : ISerializable
 		info.AddValue("dayTime", dayTime);
 		info.AddValue("level", Application.loadedLevelName);
 		info.AddValue("hero", hero);
+		info.AddValue("inventory", inventory);
 		info.AddValue("items", items);
 		info.AddValue("story", story);
 	}

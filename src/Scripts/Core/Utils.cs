@@ -211,8 +211,8 @@ public class Utils
 
 	public static void OutlinedLabel(Rect r, string label, GUIStyle style)
 	{
-		Color tmpColor = GUI.skin.label.normal.textColor;
-		GUI.skin.label.normal.textColor = Color.black;
+		Color tmpColor = style.normal.textColor;
+		style.normal.textColor = Color.black;
 		Rect rOutline;
 		for (int i = 0; i < outlineX.Length; i++)
 		{
@@ -227,7 +227,7 @@ public class Utils
 				GUI.Label(rOutline, label, style);
 			}
 		}
-		GUI.skin.label.normal.textColor = tmpColor;
+		style.normal.textColor = tmpColor;
 		GUI.Label(r, label, style);
 	}
 

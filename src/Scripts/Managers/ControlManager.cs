@@ -127,6 +127,15 @@ public class ControlManager : MonoBehaviour
         }
         else
             action3 = action3Down = action3Up = false;
+
+        if (flags.enableMenu)
+        {
+            menu = Input.GetButton("Fire4");
+            menuDown = Input.GetButtonDown("Fire4");
+            menuUp = Input.GetButtonUp("Fire4");
+        }
+        else
+            menu = menuDown = menuUp = false;
     }
 
     public float GetHorizontal()

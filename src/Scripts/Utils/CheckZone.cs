@@ -22,6 +22,9 @@ public class CheckZone : MonoBehaviour
         {
             Debug.Log("Entering Check Zone");
 
+            if (!player)
+                player = GameObject.FindGameObjectWithTag("Player");
+
             SaveData.lastCheckZonePosition = player.transform.position;
         }
     }

@@ -17,6 +17,7 @@ public class DialogPlayer : MonoBehaviour
     private Callback callback;
     private GUISkin skin;
     private float w, h, f;
+    private static DialogPlayer playing;
 
     public void Play()
     {
@@ -27,6 +28,7 @@ public class DialogPlayer : MonoBehaviour
     {
         Debug.Log("Dialog::Play " + startKey);
         dialog.SetCurrentKey(startKey);
+        playing = this;
         GameManager.SetDialogInGameState();
     }
 
@@ -114,7 +116,7 @@ public class DialogPlayer : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (GameManager.GetGameState() == GameManager.GameState.Game && GameManager.GetInGameState() == GameManager.InGameState.Dialog && ControlManager.Get().GetAction1ButtonDown())
+        if (GameManager.GetGameState() == GameManager.GameState.Game && GameManager.GetInGameState() == GameManager.InGameState.Dialog && playing == this && ControlManager.Get().GetAction1ButtonDown())
         {
             ParseAction();
             Debug.Log("After ParseAction");
@@ -133,7 +135,7 @@ public class DialogPlayer : MonoBehaviour
 
     void OnGUI()
     {
-        if (GameManager.GetInGameState() != GameManager.InGameState.Dialog)
+        if (GameManager.GetInGameState() != GameManager.InGameState.Dialog || playing != this)
             return;
         if (globalLocalization == null)
         {

@@ -25,6 +25,9 @@ public class SafeZone : MonoBehaviour
 
         yield return new WaitForSeconds(fade.fadeLength);
 
+        if (!player)
+            player = GameObject.FindGameObjectWithTag("Player");
+
         player.GetComponent<MainCharacterControl>().
             SetPosition(SaveData.lastCheckZonePosition);
 

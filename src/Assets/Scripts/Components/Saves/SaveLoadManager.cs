@@ -81,7 +81,13 @@ public class SaveLoadManager : MonoBehaviour
 
         yield return new WaitForSeconds(fadeScript.fadeLength);
 
-        LoadSaveDataOnly(filePath);
+        if (!LoadSaveDataOnly(filePath))
+        {
+            fadeScript.FadeIn();
+            isLoading = false;
+            GameManager.SetGameGameState();
+            yield break;
+        }
         GameManager.SetPlayInGameState();
         Application.LoadLevel(SaveData.level);
 

@@ -12,7 +12,7 @@ public class changeMaterial : MonoBehaviour {
             Debug.Log("Pb Texture!");
         }
 
-        renderer.material.SetTexture("_mainTex", texture);
+        renderer.material.SetTexture("_MainTex", texture);
     }
     
     // Update is called once per frame

@@ -44,7 +44,7 @@ public class WindCurlGenerator : MonoBehaviour
 			GameObject obj = (GameObject) Instantiate(windCurl, transform.position + pos, transform.rotation * dir);
 			obj.GetComponentInChildren<Animation>().Play(animName);
 			
-			obj.transform.parent = transform.parent;
+			obj.transform.parent = transform;
 		}
 	}
     #endregion Methods
