@@ -228,7 +228,7 @@ public class ia : MonoBehaviour {
 		animator.SetInteger("AttackNumber",animator.GetInteger("AttackNumber")+1);
 		lineRenderer.enabled=false;
 
-		Weapon wscript=(Weapon)heldWeapon[(int)selectedWeapon].GetComponent<Weapon>();
+		Weapon wscript=heldWeapon[(int)selectedWeapon].GetComponent<Weapon>();
 		if(wscript){
 			wscript.hitNumber++;
 		}
@@ -319,7 +319,7 @@ public class ia : MonoBehaviour {
 			Debug.Log("Weapon "+selectedWeapon+" "+animator.GetInteger ("GetWeaponNb"));
 			if(heldWeapon[(int)selectedWeapon]){
 				heldWeapon[(int)selectedWeapon].transform.localScale=Vector3.one;
-				Weapon wscript=(Weapon)heldWeapon[(int)selectedWeapon].GetComponent<Weapon>();
+				Weapon wscript=heldWeapon[(int)selectedWeapon].GetComponent<Weapon>();
 				wscript.selected=true;
 
 			}
@@ -330,7 +330,7 @@ public class ia : MonoBehaviour {
 
 			if(heldWeapon[(int)WeaponType.None]){
 				heldWeapon[(int)WeaponType.None].transform.localScale=Vector3.zero;
-				Weapon wscript=(Weapon)heldWeapon[(int)WeaponType.None].GetComponent<Weapon>();
+				Weapon wscript=heldWeapon[(int)WeaponType.None].GetComponent<Weapon>();
 				wscript.selected=false;
 			}
 
@@ -339,7 +339,7 @@ public class ia : MonoBehaviour {
 		} else if (animator.GetFloat ("GetWeapon") < 0) {
 			if(heldWeapon[(int)selectedWeapon]){
 				heldWeapon[(int)selectedWeapon].transform.localScale=Vector3.zero;
-				Weapon wscript=(Weapon)heldWeapon[(int)selectedWeapon].GetComponent<Weapon>();
+				Weapon wscript=heldWeapon[(int)selectedWeapon].GetComponent<Weapon>();
 				wscript.selected=false;
 			}
 
@@ -349,7 +349,7 @@ public class ia : MonoBehaviour {
 			
 			if(heldWeapon[(int)WeaponType.None]){
 				heldWeapon[(int)WeaponType.None].transform.localScale=Vector3.one;
-				Weapon wscript=(Weapon)heldWeapon[(int)WeaponType.None].GetComponent<Weapon>();
+				Weapon wscript=heldWeapon[(int)WeaponType.None].GetComponent<Weapon>();
 				wscript.selected=true;
 			}
 

@@ -96,7 +96,7 @@ public class HUDManager : MonoBehaviour {
 		
 		GUI.depth = 10;
 		
-		float s = Screen.height/(float)1280;
+		float s = Screen.height/1280f;
 		this.skin.label.fontSize = (int)(32*s);
 		
 		float lifeCurrent = this.playerScript.GetLife();

@@ -20,7 +20,7 @@ public class LevelEditorManager : MonoBehaviour {
 
 	void loadDictionary() {
 		this.prefabList.Clear();
-		GameObject[] gos = (GameObject[])Resources.FindObjectsOfTypeAll( (typeof(GameObject)));
+		GameObject[] gos = (GameObject[])Resources.FindObjectsOfTypeAll(typeof(GameObject));
         foreach (GameObject go in gos) {
 			if(!this.prefabList.ContainsKey(go.name)) {
 				this.prefabList.Add(go.name, go);

@@ -160,7 +160,7 @@ public class MenuManager : MonoBehaviour {
 		GUI.depth = 7;
 
 
-		float s = Screen.height/(float)1280;
+		float s = Screen.height/1280f;
 		this.skin.button.fontSize = (int)(32*s);
 		this.skin.toggle.fontSize = (int)(32*s);
 		this.skin.label.fontSize = (int)(32*s);

@@ -46,7 +46,7 @@ public class NotificationManager : MonoBehaviour {
 		GUI.skin = skin;
 		GUI.depth = 10;
 
-		float s = Screen.height/(float)1280;
+		float s = Screen.height/1280f;
 		
 		this.skin.button.fontSize = (int)(32*s);
 		this.skin.toggle.fontSize = (int)(32*s);

@@ -814,7 +814,7 @@ bool CheckFinalClimbPosition(Vector3 position,Vector3 direction,
 	Vector3 horizontalNormal = new Vector3(correctedNormal.x,0.0f,correctedNormal.z);
 	horizontalNormal.Normalize();
 	correctedPosition = 	0.5f*(downHit.point+leftHit.point)
-							-radius*UnityEngine.Vector3.up + (radius+distanceToWall)*horizontalNormal;
+							-radius*Vector3.up + (radius+distanceToWall)*horizontalNormal;
 	
 	if(checkMoveDistance){
 		//verifie si on a un depart assez proche des bord
@@ -1205,7 +1205,7 @@ Vector3 CorrectDirection(Vector3 direction)
 	Vector3 normalCorrection = Vector3.up;
 	const float rayDistance = 0.5f;
 	const float NORMAL_DAMPING = .2f;
-	bool foundDown = Physics.Raycast(transform.position+UnityEngine.Vector3.up*0.1f,
+	bool foundDown = Physics.Raycast(transform.position+Vector3.up*0.1f,
 									 -Vector3.up, out RaycastHit hit, rayDistance, ~Utils.playerMask);
 
 	if(foundDown){
