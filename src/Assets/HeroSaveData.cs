@@ -17,19 +17,19 @@ public class HeroSaveData
         climbForce = climbForceMax;
         money = 0;
         
-        items[1].power = 2;
-        items[1].enabled = true;
+        items[(int)ItemName.Bo].power = 2;
+        items[(int)ItemName.Bo].enabled = true;
 
-        items[2].range = 30.0f;
-        items[2].power = 5.0f;
-        items[2].ammo = 30;
-        items[2].enabled = true;
+        items[(int)ItemName.Bow].range = 30.0f;
+        items[(int)ItemName.Bow].power = 5.0f;
+        items[(int)ItemName.Bow].ammo = 30;
+        items[(int)ItemName.Bow].enabled = true;
 
-        items[3].range = 10.0f;
-        items[3].enabled = true;
+        items[(int)ItemName.Sling].range = 10.0f;
+        items[(int)ItemName.Sling].enabled = true;
 
-        items[4].range = 35.0f;
-        items[4].enabled = true;
+        items[(int)ItemName.Graple].range = 35.0f;
+        items[(int)ItemName.Graple].enabled = true;
     }
     public override string ToString()
     {
