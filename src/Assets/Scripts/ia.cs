@@ -581,8 +581,7 @@ public class ia : MonoBehaviour {
 			//si le joeur est vu
 			if(seen && timeSeen < 1){
 				
-				Color c=Color.red;
-				c=Color.Lerp(Color.green, Color.red, timeSeen);
+				Color c=Color.Lerp(Color.green, Color.red, timeSeen);
 				
 				
 				Vector3 own=collider.bounds.center+new Vector3(0, collider.bounds.extents.y-0.1f, 0);

@@ -7,8 +7,7 @@ public class LevelLoader : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		string fileContents = levelText.text;
-		string[] stringLines = fileContents.Split('\n');
+		string[] stringLines = levelText.text.Split('\n');
 		foreach( var l in stringLines )
 			Debug.Log( l );
 	}

@@ -315,8 +315,7 @@ private void CleanState()
 	animator.SetBool("IsAiming",false);
 	
 	Vector3 euler = meshTransform.rotation.eulerAngles;
-	Quaternion q = Quaternion.Euler(0.0f,euler.y,0.0f);
-	meshTransform.rotation = q;
+	meshTransform.rotation = Quaternion.Euler(0.0f,euler.y,0.0f);
 	
 	lineRenderer.enabled = false;
 	boContact.selected = false;
@@ -705,15 +704,13 @@ void CharacterSmoothOrient(Vector3 direction)
 {
 	direction.Normalize();
 	if(direction.x!=0.0f || direction.z!=0.0f){
-		Quaternion direction2Quat;
-		direction2Quat = new Quaternion();
+		Quaternion direction2Quat = new Quaternion();
 		direction2Quat.SetLookRotation(direction);
 		transform.rotation = Quaternion.Slerp(transform.rotation,direction2Quat,smoothOrientSpeed);
 	}
 	
 	Vector3 euler = transform.rotation.eulerAngles;
-	Quaternion q = Quaternion.Euler(0.0f,euler.y,0.0f);
-	transform.rotation = q;
+	transform.rotation = Quaternion.Euler(0.0f,euler.y,0.0f);
 }
 
 float GetRaycastOffsetAndDistance(Vector3 refPos, Vector3 newPos, out float distanceMax)
@@ -958,12 +955,10 @@ void Climb(float vertical,float horizontal,bool jump)
 		
 		if(enableJump && jump)
 		{
-			lastContactFrame = new Frame();
 			ComputeContactFrame(climbStartPoint,climbStartNormal,out lastContactFrame);
 
 			Vector3 euler = meshTransform.rotation.eulerAngles;
-			Quaternion q = Quaternion.Euler(0.0f,euler.y,0.0f);
-			meshTransform.rotation = q;
+			meshTransform.rotation = Quaternion.Euler(0.0f,euler.y,0.0f);
 
 			animator.SetBool("IsClimbMoving",false);
 			animator.SetBool("IsClimbMovingRight",false);
@@ -1755,7 +1750,7 @@ void OnControllerColliderHit(ControllerColliderHit hit)
 	contactHits.Add(hit);
 	lastContactHit = hit;
 	
-	Frame frame = new Frame();
+	Frame frame;
 
 	Vector3 normal = hit.normal;
 	bool foundCenter = Physics.Raycast(hit.point+0.1f*hit.normal,-hit.normal,out RaycastHit centerHit,0.2f,~Utils.playerMask);

@@ -22,8 +22,6 @@ public class WeatherManager : MonoBehaviour
                 Resources.Load("Prefabs/Utils/Managers/weatherManager"));
         }
 
-        WeatherManager manager = managerObj.GetComponent<WeatherManager>();
-
-        return manager;
+        return managerObj.GetComponent<WeatherManager>();
     }
 }

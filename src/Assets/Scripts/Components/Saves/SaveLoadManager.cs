@@ -34,9 +34,7 @@ public class SaveLoadManager : MonoBehaviour
                 Resources.Load("Prefabs/Utils/Managers/saveLoadManager"));
         }
 
-        SaveLoadManager manager = managerObj.GetComponent<SaveLoadManager>();
-
-        return manager;
+        return managerObj.GetComponent<SaveLoadManager>();
     }
 
     public void Save()
@@ -179,14 +177,10 @@ public sealed class VersionDeserializationBinder : SerializationBinder
     {
         if (!string.IsNullOrEmpty(assemblyName) && !string.IsNullOrEmpty(typeName))
         {
-            Type typeToDeserialize = null;
-
             assemblyName = Assembly.GetExecutingAssembly().FullName;
 
             // The following line of code returns the type.
-            typeToDeserialize = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
-
-            return typeToDeserialize;
+            return Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
         }
 
         return null;
