@@ -124,11 +124,11 @@ public class ia : MonoBehaviour {
 		animator.SetBool("IsShooting",false);
 		animator.SetBool("IsFalling",false);
 		animator.SetInteger("AttackNumber",0);
-		bool spret=navMeshAgent.SetDestination(transforms[index].position);
+		bool destinationSet=navMeshAgent.SetDestination(transforms[index].position);
 		navMeshAgent.Resume();
 		navMeshAgent.speed=normalSpeed;
 
-		if(!spret){
+		if(!destinationSet){
 			SetWaitState();
 		}
 
@@ -199,8 +199,8 @@ public class ia : MonoBehaviour {
 		Debug.Log ("Set Tracking State");
 		navMeshAgent.enabled=true;
 		navMeshAgent.speed=trackSpeed;
-		bool spret=navMeshAgent.SetDestination(player.transform.position);
-		if (spret){
+		bool destinationSet=navMeshAgent.SetDestination(player.transform.position);
+		if (destinationSet){
 			navMeshAgent.Resume();
 		}else{
 			SetWaitState();

@@ -49,7 +49,7 @@ public class ButterflyControl : MonoBehaviour
 	private void AnimationControl()
 	{
 		float random = Random.Range(0f, 1f);
-		float randomRangeA = 0.5f;	// between 0 and 1
+		float newTargetOffsetProba = 0.5f;	// between 0 and 1
 		float blendTime = 0.8f;
 
 		if (Time.time - lastAnimStart > animLength)
@@ -61,7 +61,7 @@ public class ButterflyControl : MonoBehaviour
 			lastAnimStart = Time.time;
 		}
 
-		if (random < Time.deltaTime / randomRangeA)
+		if (random < Time.deltaTime / newTargetOffsetProba)
 			targetOffset = new Vector3(Random.Range(-radius, radius),
 				Random.Range(-radiusY, radiusY), Random.Range(-radius, radius));
 	}

@@ -47,8 +47,8 @@ public class Arrow : MonoBehaviour
             {
                 Object.Instantiate(Resources.Load("Prefabs/Effects/Particles/slingStoneBreak"), hitinfo.point, Quaternion.identity);
 
-                Collider[] collider2 = Physics.OverlapSphere(hitinfo.point, 10);
-                foreach (var collider in collider2)
+                Collider[] colliders = Physics.OverlapSphere(hitinfo.point, 10);
+                foreach (var collider in colliders)
                 {
                     GameObject o = Utils.GetGuard(collider.gameObject);
                     if (o)
